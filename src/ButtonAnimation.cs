@@ -77,7 +77,7 @@ public class ButtonAnimation : MonoBehaviour, IPointerDownHandler, IPointerUpHan
 
 	public void OnPointerDown(PointerEventData eventData)
 	{
-		if (b != null && b.state == LevelButton.State.Locked) return;
+		if (b != null && b.state == LevelButton.ButtonState.LOCKED) return;
 		on = true;
 		a.enabled = true;
 		a.SetTrigger("Pressed");
@@ -85,7 +85,7 @@ public class ButtonAnimation : MonoBehaviour, IPointerDownHandler, IPointerUpHan
 
 	public void OnPointerExit(PointerEventData eventData)
 	{
-		if (b != null && b.state == LevelButton.State.Locked) return;
+		if (b != null && b.state == LevelButton.ButtonState.LOCKED) return;
 		on = false;
 		if (active)
 		{
@@ -103,7 +103,7 @@ public class ButtonAnimation : MonoBehaviour, IPointerDownHandler, IPointerUpHan
 		// Ignores a release unless the press began on this button and the pointer has not left it
 		// since.
 		if (!on) return;
-		if (b != null && b.state == LevelButton.State.Locked) return;
+		if (b != null && b.state == LevelButton.ButtonState.LOCKED) return;
 		a.enabled = false;
 		a.SetTrigger("Pressed");
 	}

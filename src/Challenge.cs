@@ -587,7 +587,7 @@ public class Challenge : AbstractMode
             locked = false;
 
         if (cells.Count == 0)
-            gs.Win(moving_auto);
+            gs.Win(moving_auto, coins);
     }
 
     // -----------------------------------------------------------------------

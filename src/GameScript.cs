@@ -2,12 +2,9 @@ using UnityEngine;
 using System;
 using System.Collections;
 
-using GooglePlayGames;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.Advertisements;
-using UnityEngine.SceneManagement;
 
 //Contrôle le déroulement de la partie
 public class GameScript : MonoBehaviour

@@ -169,8 +169,8 @@ public class PlanetPack : MonoBehaviour {
 			int j = 0;
 			foreach(var lb in UIManager.I.levelButtons)
 			{
-				lb.state = last_lastu < UIManager.I.current_pack ? LevelButton.ButtonState.LOCK :
-					 LevelButton.ButtonState.PLAY;
+				lb.state = last_lastu < UIManager.I.current_pack ? LevelButton.ButtonState.LOCKED :
+					 LevelButton.ButtonState.AVAILABLE;
 				int v = j + UIManager.I.current_pack * 20;
 				lb._Check.enabled = Globals.I.finished_level[v];
 				j++;
@@ -186,8 +186,8 @@ public class PlanetPack : MonoBehaviour {
 				if(j == l)
 					lb.state = LevelButton.ButtonState.SELECTED;
 				else if(j < l)
-					lb.state = LevelButton.ButtonState.PLAY;
-				else lb.state = LevelButton.ButtonState.LOCK;
+					lb.state = LevelButton.ButtonState.AVAILABLE;
+				else lb.state = LevelButton.ButtonState.LOCKED;
 				lb._Check.enabled = Globals.I.finished_level[v];
 			}
 		}

@@ -1,8 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.SocialPlatforms;
-using UnityAnalyticsHeatmap;
-using GooglePlayGames;
 using UnityEngine.EventSystems;
 
 public class ToogleMusicPause : MonoBehaviour

@@ -36,7 +36,7 @@ public class TutoScript : MonoBehaviour
 
     private int current;
 
-    public void ShowTuto(int s, Level l)
+    public void ShowTuto(int s, Level l = null)
     {
         PopUp.SetActive(true);
         img.sprite = steps[s].img;

@@ -50,7 +50,7 @@ public class UfoTriggers : MonoBehaviour
 	public void CheckifTuto()
 	{
 		// The Challenge is looked up only in tutorial mode.
-		if (Globals.I.mode == Globals.Mode.TUTO)
+		if (Globals.I.mode == Enums.Mode.TUTO)
 		{FindObjectOfType<Challenge>().CheckTuto();}
 	}
 	#endregion

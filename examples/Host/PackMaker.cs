@@ -1,0 +1,49 @@
+// Makes the level pack with the game's own generator (LevelManager.GenerateRandomLevel) and writer
+// (PackInfo.Set): 40 levels, two packs of 20, from 3 blocks and 2 colours up, each kept only when
+// its stored solution, replayed with LevelManager.StaticMove, clears it.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using LevelLoader;
+
+public static class PackMaker
+{
+	public static void Make(string file)
+	{
+		Engine.Reset();
+		var lm = new GameObject("LevelManager").AddComponent<LevelManager>();
+		UnityEngine.Random.seed = 2026;
+		var levels = new List<PackInfo.LevelInfo>();
+		while (levels.Count < 40)
+		{
+			int i = levels.Count;
+			lm.ratio_2h = i < 10 ? 0 : 25;
+			lm.ratio_locked = i < 15 ? 0 : 20;
+			int min = 3 + i / 3;
+			Level l = LevelManager.GenerateRandomLevel(min, min + 2, Math.Min(2 + i / 8, 6));
+			if (l == null || l.solution.Count == 0 || !Clears(l))
+				continue;
+			var li = l.ConvertToLevelInfo();
+			li.w = 7;
+			li.h = 7;
+			// the pack holds a block's top row, which the reader turns back into its bottom row
+			foreach (var b in li.b)
+				b.y += b.h - 1;
+			levels.Add(li);
+			Console.WriteLine("level " + i + ": " + l.ToGenerate.Count + " blocks, " + l.solution.Count + " moves");
+		}
+		PackInfo.Set(levels.ToArray(), file);
+	}
+
+	static bool Clears(Level l)
+	{
+		var copy = new Level(l);
+		foreach (var m in copy.solution)
+		{
+			if (copy[m.from.x, m.from.y] == null)
+				return false;
+			LevelManager.StaticMove(copy, m);
+		}
+		return copy.ToGenerate.Count == 0;
+	}
+}

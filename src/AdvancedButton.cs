@@ -1,0 +1,8 @@
+using UnityEngine.UI;
+
+/// <summary>
+/// The game's button.
+/// </summary>
+public class AdvancedButton : Button
+{
+}

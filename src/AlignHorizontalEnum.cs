@@ -1,0 +1,6 @@
+public enum AlignHorizontalEnum
+{
+	AlignLeft,
+	AlignCenter,
+	AlignRight,
+}

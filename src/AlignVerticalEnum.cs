@@ -1,0 +1,6 @@
+public enum AlignVerticalEnum
+{
+	AlignTop,
+	AlignMiddle,
+	AlignBottom,
+}

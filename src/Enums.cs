@@ -1,0 +1,9 @@
+public class Enums
+{
+	public enum Mode
+	{
+		CLASSIC,
+		ARCADE,
+		TUTO,
+	}
+}

@@ -1,0 +1,31 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// A date and time saved in PlayerPrefs under key as its ticks; DateTime.MinValue until first
+/// written.
+/// </summary>
+[Serializable]
+public class PlayerPreferenceDateTime
+{
+	public string key;
+
+	public PlayerPreferenceDateTime()
+	{
+	}
+
+	public PlayerPreferenceDateTime(string _key)
+	{
+		key = _key;
+	}
+
+	public DateTime val
+	{
+		get
+		{
+			long ticks;
+			return long.TryParse(PlayerPrefs.GetString(key, ""), out ticks) ? new DateTime(ticks) : DateTime.MinValue;
+		}
+		set { PlayerPrefs.SetString(key, value.Ticks.ToString()); }
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the plug-in's event hub: the game-services sign-in events, raised by the
+// PluginScript stand-in when it signs the player in.
+using System;
+
+public class CollectionEventManager
+{
+	public static event Action eventGameServices_onSignInSucceeded;
+	public static event Action eventGameServices_onSignInCanceled;
+	public static event Action eventGameServices_onSignInFailed;
+
+	internal static void RaiseSignInSucceeded() { eventGameServices_onSignInSucceeded?.Invoke(); }
+	internal static void RaiseSignInCanceled() { eventGameServices_onSignInCanceled?.Invoke(); }
+	internal static void RaiseSignInFailed() { eventGameServices_onSignInFailed?.Invoke(); }
+}
