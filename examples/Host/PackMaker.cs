@@ -17,7 +17,7 @@ public static class PackMaker
 		while (levels.Count < 40)
 		{
 			int i = levels.Count;
-			lm.ratio_2h = i < 10 ? 0 : 25;
+			lm.ratio_2h = i < 10 ? 0 : 80;
 			lm.ratio_locked = i < 15 ? 0 : 20;
 			int min = 3 + i / 3;
 			Level l = LevelManager.GenerateRandomLevel(min, min + 2, Math.Min(2 + i / 8, 6));

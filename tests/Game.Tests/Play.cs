@@ -37,3 +37,14 @@ public class Play : IDisposable
 		File.Delete(Prefs);
 	}
 }
+
+public static class PlayExtensions
+{
+	/// <summary>Starts classic level n with the intro skipped, as the skip button does.</summary>
+	public static Challenge StartLevel(this Play p, int n)
+	{
+		p.S.globals.LevelNum = n;
+		GameScript.StartChallenge(true);
+		return (Challenge)p.S.game.mode;
+	}
+}
