@@ -212,6 +212,7 @@ public class Challenge : AbstractMode
         // moves as the reference solution uses.
         _max = l.solution.Count;
         moves = _max;
+        right_only = true;
 
         UIManager.I.ActivateRetry(false);
 
@@ -746,8 +747,8 @@ public class Challenge : AbstractMode
 
         StartCoroutine(move_routine);
 
-        // right_only is never set to true in the shown code, so the "only to the right" stat
-        // depends on it being set elsewhere.
+        // right_only is set when the board is built and cleared by any move that is not to the
+        // right, so the "only to the right" stat counts levels won with right moves alone.
         if (dx != 1)
             right_only = false;
     }

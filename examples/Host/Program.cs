@@ -141,7 +141,7 @@ public static class Program
 	{
 		var sb = new StringBuilder();
 		var panels = typeof(UIManager).GetFields().Where(f => f.FieldType == typeof(GameObject) && f.Name != "currentUI").Select(f => (GameObject)f.GetValue(scene.ui))
-			.Concat(new[] { scene.ads.PopUp, scene.rate.animPanel, scene.achievements.ASPan, scene.tuto.hand.gameObject })
+			.Concat(new[] { scene.ads.PopUp, scene.rate.animPanel, scene.achievements.ASPan, scene.tuto.hand.gameObject, scene.challenge.sp.gameObject, scene.challenge.sp_ui.gameObject })
 			.Where(g => g.activeInHierarchy).Select(g => g.name);
 		sb.AppendLine("panels: " + string.Join(", ", panels));
 		foreach (var t in Engine.Tree(scene.canvas).Select(g => g.GetComponent<Text>()).Where(t => t != null && t.isActiveAndEnabled && t.text.Length > 0))

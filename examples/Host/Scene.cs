@@ -14,6 +14,7 @@ public class Scene
 	public GameObject root, canvas;
 	public Globals globals;
 	public GameScript game;
+	public Challenge challenge;
 	public UIManager ui;
 	public AnimationManager anim;
 	public TutoScript tuto;
@@ -74,7 +75,7 @@ public class Scene
 		Add<LevelManager>(managers);
 		var gameObj = Obj("Game", root);
 		game = Add<GameScript>(gameObj);
-		Add<Challenge>(gameObj);
+		challenge = Add<Challenge>(gameObj);
 		Add<Arcade>(gameObj);
 		var prefabs = Add<PrefabsManager>(gameObj);
 		ui = Add<UIManager>(Obj("UIManager", canvas));
@@ -138,7 +139,6 @@ public class Scene
 			f.SetValue(fx, effect);
 		}
 
-		var challenge = (Challenge)singletons[typeof(Challenge)];
 		challenge.MagicNumber = 1;
 		achievements.achievments = AchievementEntries().ToArray();
 		foreach (var a in achievements.achievments)

@@ -35,16 +35,57 @@ public class Play : IDisposable
 	public void Dispose()
 	{
 		File.Delete(Prefs);
+		Assert.Empty(Engine.Errors);
 	}
 }
 
 public static class PlayExtensions
 {
-	/// <summary>Starts classic level n with the intro skipped, as the skip button does.</summary>
+	/// <summary>Starts classic level n as a level button does, with the intro skipped by a tap.</summary>
 	public static Challenge StartLevel(this Play p, int n)
 	{
+		p.S.globals.mode = Enums.Mode.CLASSIC;
 		p.S.globals.LevelNum = n;
-		GameScript.StartChallenge(true);
+		p.Do("AnimationManager HomeToGame", "tap");
 		return (Challenge)p.S.game.mode;
+	}
+
+	/// <summary>
+	/// Replaces the board of the level being played: rows from the top, two characters a square,
+	/// a colour letter of PCBRFY then a flag ('#' locked, '-' horizontal only, '|' vertical only,
+	/// '2' a 2-high block whose upper square is written "^ ").
+	/// </summary>
+	public static void SetBoard(this Play p, params string[] rows)
+	{
+		var mode = p.S.game.mode;
+		mode.ClearLevel();
+		Engine.Step(1f / 30f);
+		for (int r = 0; r < rows.Length; r++)
+			for (int x = 0; 2 * x < rows[r].Length; x++)
+			{
+				int color = "PCBRFY".IndexOf(rows[r][2 * x]);
+				if (color < 0) continue;
+				char flag = 2 * x + 1 < rows[r].Length ? rows[r][2 * x + 1] : ' ';
+				int y = rows.Length - 1 - r;
+				var c = flag == '2' ? mode.prefabManager.GetRectangle(color, x, y) : mode.prefabManager.GetBox(color, x, y);
+				if (flag == '#') c.SetFullLocked();
+				if (flag == '-') c.SetOnlyHorizontal();
+				if (flag == '|') c.SetOnlyVertical();
+			}
+	}
+
+	/// <summary>The board as SetBoard writes it, without flags.</summary>
+	public static string Board(this Play p)
+	{
+		var mode = p.S.game.mode;
+		var rows = new System.Collections.Generic.List<string>();
+		for (int y = mode.sy - 1; y >= 0; y--)
+		{
+			string row = "";
+			for (int x = 0; x < mode.sx; x++)
+				row += mode[x, y] == null ? '.' : "PCBRFY"[mode[x, y].colorId];
+			rows.Add(row.TrimEnd('.'));
+		}
+		return string.Join("/", rows).Trim('/');
 	}
 }
