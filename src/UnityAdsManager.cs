@@ -72,8 +72,9 @@ public class UnityAdsManager : MonoBehaviour
 
     /// <summary>
     /// Coin reward tier, 0 to 3. It refills to 3 after a cooldown, drops by one each time coins are
-    /// offered, and goes back up by one on refusal; AddCoins and waitfortext map 3 to 100, 2 to 70,
-    /// and anything lower to 30.
+    /// offered, and goes back up by one on refusal; waitfortext maps 3 to 100, 2 to 70, and
+    /// anything lower to 30, and AddCoins, which runs after the drop, pays the tier it was offered
+    /// at.
     /// </summary>
     private int pieces_count = 0;
 
@@ -257,7 +258,7 @@ public class UnityAdsManager : MonoBehaviour
         Level temp = Globals.I.level;
         // Flags the mode so it can tell that a focus or pause change was caused by the ad.
         GameScript.I.mode.backFromunityAds = true;
-        Advertisement.Show("rewardedVideoZone");
+        Advertisement.Show("rewardedVideoZone", new ShowOptions { resultCallback = continueAds });
         ClosePopUp();
         LightBG.SetActive(false);
         DarkBG.SetActive(false);
@@ -274,9 +275,9 @@ public class UnityAdsManager : MonoBehaviour
 
     public void AddCoins()
     {
-        if (pieces_count == 3)
+        if (pieces_count == 2)
             Globals.I.coins.val += 100;
-        else if (pieces_count == 2)
+        else if (pieces_count == 1)
             Globals.I.coins.val += 70;
         else
             Globals.I.coins.val += 30;

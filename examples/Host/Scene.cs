@@ -153,6 +153,8 @@ public class Scene
 		// what the scene starts with: the intro's animators off, the home planet's music silent
 		anim.UFO.enabled = anim.UFOLight.enabled = anim.CamAnim.enabled = false;
 		anim.UFO.gameObject.SetActive(false);
+		challenge.sp.gameObject.SetActive(false);
+		challenge.sp_ui.gameObject.SetActive(false);
 		anim.UFOLight.gameObject.SetActive(false);
 		root.SetActive(true);
 	}
@@ -296,6 +298,11 @@ public class Scene
 		In(anim.packname, ui.LevelUI);
 		In(tuto.txt, ui.TutoUI);
 		In(tuto.img, ui.TutoUI);
+		foreach (var g in new[] { ui.solAvailable, ui.solNonAvailable, ui.solAlreadyUnlocked })
+			In(g.transform, ui.SolutionUI);
+		In(ui.unityAdsBtn.transform, ui.solNonAvailable);
+		In(ui.NOKunityAdsBtn.transform, ui.solNonAvailable);
+		Obj("timer", ui.solNonAvailable).AddComponent<Text>().gameObject.AddComponent<SolutionTimer>();
 		In(ads.label, ads.PopUp);
 		In(ads.Title, ads.PopUp);
 		In(ads.NoButton, ads.PopUp);
