@@ -100,6 +100,13 @@ public class Scene
 		tuto.PopUp = ui.TutoUI;
 		tuto.hand = Obj("hand", canvas, false, typeof(RectTransform)).AddComponent<CursorScript>();
 		tuto.steps = TutorialSteps();
+		ui.LevelUI.AddComponent<LevelSelectorSlide>();
+		Obj("progress", ui.HomeUI).AddComponent<Text>().gameObject.AddComponent<LevelProgression>().GetProg = true;
+		Obj("level", ui.PauseUI).AddComponent<Text>().gameObject.AddComponent<LevelProgression>();
+		// the back key: home asks to quit, the other menus go back
+		ui.HomeUI.AddComponent<BackButton>().vnt.AddListener(() => ui.GoTo(ui.QuitUI));
+		foreach (var menu in new[] { ui.QuitUI, ui.ModeUI, ui.LevelUI, ui.AchievementUI, ui.SettingsUI, ui.JackpotUI })
+			menu.AddComponent<BackButton>().vnt.AddListener(ui.GoToPrevious);
 		var levelGrid = Obj("Levels", ui.UnlockedPack);
 		ui.levelButtons = Enumerable.Range(0, 20).Select(i => LevelButton(levelGrid)).ToArray();
 		ui.movesLabel = new[] { Obj("moves", ui.ChallengeUIWithoutCoins).AddComponent<Text>() };
@@ -175,14 +182,21 @@ public class Scene
 		globals.volume_sfx.defaultValue = 1f;
 	}
 
-	/// <summary>The tutorial levels: the first three, each ending with the player's move of its solution.</summary>
+	/// <summary>
+	/// The tutorial levels: the first three whose last move, the one left to the player, is one
+	/// step along one axis, the only kind of move that a tutorial accepts.
+	/// </summary>
 	TutoScript.TutoStep[] TutorialSteps()
 	{
-		return Enumerable.Range(0, 3).Select(i =>
+		var steps = new List<TutoScript.TutoStep>();
+		for (int i = 0; steps.Count < 3; i++)
 		{
 			var l = new Level(LevelLoader.PackInfo.Get(i, DebugConfig.PackFile));
-			return new TutoScript.TutoStep { lvl_id = i, img = new Sprite { name = "tuto " + i }, key = "res_tuto_" + (i + 1), auto_move = new List<Move>(), player_move = l.solution[l.solution.Count - 1] };
-		}).ToArray();
+			var m = l.solution[l.solution.Count - 1];
+			if (Math.Abs(m.to.x - m.from.x) + Math.Abs(m.to.y - m.from.y) == 1)
+				steps.Add(new TutoScript.TutoStep { lvl_id = i, img = new Sprite { name = "tuto " + i }, key = "res_tuto_" + (steps.Count + 1), auto_move = new List<Move>(), player_move = m });
+		}
+		return steps.ToArray();
 	}
 
 	LevelButton LevelButton(GameObject grid)
@@ -292,6 +306,9 @@ public class Scene
 		In(ui.coins_Challenge, ui.WinUI);
 		In(ui.wonCoinsAmount_Arcade, ui.LostUI);
 		In(ui.coins_Arcade, ui.LostUI);
+		In(ui.level_pause.transform, ui.PauseUI);
+		In(ui.LockedPack.transform, ui.LevelUI);
+		In(ui.UnlockedPack.transform, ui.LevelUI);
 		In(ui.leftArrow.transform, ui.LevelUI);
 		In(ui.rightArrow.transform, ui.LevelUI);
 		In(anim.chapter, ui.LevelUI);

@@ -137,16 +137,15 @@ namespace UnityEngine
 			foreach (var b in Behaviours())
 				if (b.isActiveAndEnabled && started.Contains(b)) Call(b, "Update", null);
 			foreach (var b in Behaviours().OfType<MonoBehaviour>())
-			{
-				foreach (var inv in b.invokes.Where(i => i.Key <= Time.time).ToList())
+				foreach (var inv in b.invokes.Where(i => i.Key <= Time.time + 1e-4f).ToList())
 				{
 					if (b.destroyed) break;
 					b.invokes.Remove(inv);
 					if (!Call(b, inv.Value, null)) Debug.Log("Trying to Invoke method: " + b.GetType().Name + "." + inv.Value + " couldn't be called.");
 				}
+			foreach (var b in Behaviours().OfType<MonoBehaviour>())
 				foreach (var co in b.coroutines.ToList())
 					if (!co.done && Due(co)) Advance(co);
-			}
 			foreach (var b in Behaviours())
 				if (b.isActiveAndEnabled && started.Contains(b)) Call(b, "LateUpdate", null);
 			foreach (var d in destroys.Where(d => d.Key <= Time.time).ToList())
@@ -179,7 +178,7 @@ namespace UnityEngine
 			if (Time.frameCount <= co.startFrame) return false;
 			switch (co.waiting)
 			{
-				case WaitForSeconds _: return Time.time >= co.resumeAt - 1e-4f;
+				case WaitForSeconds _: return Time.time + 1e-4f >= co.resumeAt;
 				case Coroutine c: return c.done;
 				case WWW w: return w.isDone;
 				default: return true;
