@@ -96,7 +96,10 @@ public static class Program
 			Engine.Send(visual, "OnMouseDrag");
 		}
 		Engine.Send(visual, "OnMouseUp");
+		// a long chain of combos takes more than the usual settle time
 		Engine.Run(Settle);
+		for (int i = 0; i < 20 && scene.game.mode.locked; i++)
+			Engine.Run(0.5f);
 		return null;
 	}
 

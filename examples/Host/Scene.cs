@@ -182,20 +182,16 @@ public class Scene
 		globals.volume_sfx.defaultValue = 1f;
 	}
 
-	/// <summary>
-	/// The tutorial levels: the first three whose last move, the one left to the player, is one
-	/// step along one axis, the only kind of move that a tutorial accepts.
-	/// </summary>
+	/// <summary>The tutorial steps: one for each tutorial level of the pack, then the arcade's, which Arcade shows as step 6.</summary>
 	TutoScript.TutoStep[] TutorialSteps()
 	{
 		var steps = new List<TutoScript.TutoStep>();
-		for (int i = 0; steps.Count < 3; i++)
+		for (int i = 0; i < PackMaker.TutorialLevels; i++)
 		{
 			var l = new Level(LevelLoader.PackInfo.Get(i, DebugConfig.PackFile));
-			var m = l.solution[l.solution.Count - 1];
-			if (Math.Abs(m.to.x - m.from.x) + Math.Abs(m.to.y - m.from.y) == 1)
-				steps.Add(new TutoScript.TutoStep { lvl_id = i, img = new Sprite { name = "tuto " + i }, key = "res_tuto_" + (steps.Count + 1), auto_move = new List<Move>(), player_move = m });
+			steps.Add(new TutoScript.TutoStep { lvl_id = i, img = new Sprite { name = "tuto " + i }, key = "res_tuto_" + (i + 1), auto_move = new List<Move>(), player_move = l.solution[l.solution.Count - 1] });
 		}
+		steps.Add(new TutoScript.TutoStep { lvl_id = -1, img = new Sprite { name = "tuto arcade" }, key = "res_tuto_arcade", auto_move = new List<Move>(), player_move = new Move(new Cell.Coord(-1, -1), new Cell.Coord(-1, -1)) });
 		return steps.ToArray();
 	}
 

@@ -26,15 +26,15 @@ public class ClassicTests
 	{
 		using (var p = new Play())
 		{
-			var mode = p.StartLevel(7);
+			var mode = p.StartLevel(16);
 			p.SetBoard(". C C ", "P P C P ");
 			int games = p.S.globals.games.val;
 			p.Do("swipe 2 0 right");
 			Assert.Equal("", p.Board());
 			Assert.Equal(1, mode.moves);
-			Assert.True(p.S.globals.finished_level[7]);
-			Assert.Equal(8, p.S.globals.lastUnlocked.val);
-			Assert.Contains("challenge/goodjob/001-008/001", PluginScript.Instance.Tracked);
+			Assert.True(p.S.globals.finished_level[16]);
+			Assert.Equal(17, p.S.globals.lastUnlocked.val);
+			Assert.Contains("challenge/goodjob/001-017/001", PluginScript.Instance.Tracked);
 			Assert.Equal(games, p.S.globals.games.val);
 			Assert.StartsWith("panels: WinUI", p.Screen);
 		}
@@ -65,7 +65,7 @@ public class ClassicTests
 		using (var p = new Play())
 		{
 			p.Do("ads notready");
-			var mode = p.StartLevel(7);
+			var mode = p.StartLevel(16);
 			p.SetBoard("P C P C P C ");
 			mode.moves = 1;
 			p.Do("swipe 5 0 left");
@@ -74,7 +74,7 @@ public class ClassicTests
 			Assert.True(mode.sp_ui.gameObject.activeSelf);
 			Assert.StartsWith("panels: LostUI, ChallengLost", p.Screen);
 
-			mode = p.StartLevel(7);
+			mode = p.StartLevel(16);
 			p.SetBoard("C ", "P P R2P ");
 			p.Do("swipe 0 0 right");
 			Assert.True(mode.sp.gameObject.activeSelf);
@@ -87,7 +87,7 @@ public class ClassicTests
 	{
 		using (var p = new Play())
 		{
-			var mode = p.StartLevel(7);
+			var mode = p.StartLevel(16);
 			p.SetBoard("C C . P#", "P#C-F|B B ");
 			string board = p.Board();
 			AudioCollection.I.sfx_ingame_swap_fail.clip = new AudioClip("fail", 100f);
@@ -117,7 +117,7 @@ public class ClassicTests
 		using (var p = new Play())
 		{
 			p.Do("ads notready");
-			var mode = p.StartLevel(7);
+			var mode = p.StartLevel(16);
 			// a block on a tall block falls two rows when the tall block moves away; a tall block
 			// falls with the block it carries
 			p.SetBoard(". . . C ", "C . . ^ ", "^ . . R2", "R2. . . ");
@@ -125,7 +125,7 @@ public class ClassicTests
 			Assert.Equal(new[] { 0, 0, 0, 2 }, new[] { mode[0, 0].y, mode[1, 0].y, mode[3, 0].y, mode[3, 2].y });
 			Assert.Equal(new[] { 1, 2, 2, 1 }, new[] { mode[0, 0].h, mode[1, 0].h, mode[3, 0].h, mode[3, 2].h });
 
-			p.StartLevel(7);
+			p.StartLevel(16);
 			p.SetBoard("P . ", "P . ", "C P ");
 			p.Do("swipe 0 0 right");
 			Assert.Equal(".C", p.Board());

@@ -60,13 +60,13 @@ public class HintAndVideoTests
 		using (var p = new Play())
 		{
 			p.Do("ads notready");
-			var mode = p.StartLevel(7);
+			var mode = p.StartLevel(16);
 			string start = p.Board();
 			int games = p.S.globals.games.val;
 			// three restarts from a lost game give one extra move
 			for (int i = 0; i < 3; i++)
 			{
-				p.Do("swipe 2 0 right", "swipe 1 0 up");
+				p.Lose();
 				Assert.StartsWith("panels: LostUI", Panels(p));
 				p.Do("Game Restart False");
 				Assert.Equal(start, p.Board());
@@ -90,7 +90,7 @@ public class HintAndVideoTests
 	{
 		using (var p = new Play())
 		{
-			var mode = p.StartLevel(7);
+			var mode = p.StartLevel(16);
 			p.SetBoard("C ", "P C P C P C ");
 			// the snapshot of the board before a move is taken when the move starts
 			p.Do("swipe 0 1 right");
@@ -105,13 +105,10 @@ public class HintAndVideoTests
 		}
 	}
 
-	/// <summary>A move that ends level 7 with no moves left and no lonely colour.</summary>
 	static Challenge OutOfMoves(Play p)
 	{
-		var mode = p.StartLevel(7);
-		p.SetBoard("P C P C P C ");
-		mode.moves = 1;
-		p.Do("swipe 5 0 left");
+		var mode = p.StartLevel(16);
+		p.Lose();
 		return mode;
 	}
 
@@ -139,7 +136,7 @@ public class HintAndVideoTests
 			Assert.StartsWith("panels: LostUI", Panels(p));
 
 			// undo after a lonely colour
-			mode = p.StartLevel(7);
+			mode = p.StartLevel(16);
 			p.SetBoard("C ", "P P R2P ");
 			string before = p.Board();
 			p.Do("swipe 0 0 right");
@@ -149,14 +146,18 @@ public class HintAndVideoTests
 			Assert.Equal(2, mode.moves);
 
 			// the solution, offered on the third stuck restart
-			mode = p.StartLevel(7);
+			mode = p.StartLevel(16);
 			for (int i = 0; i < 3; i++)
-				p.Do("ads notready", "swipe 2 0 right", "swipe 1 0 up", "Game Restart False", "ads ready");
-			p.Do("swipe 2 0 right", "swipe 1 0 up", "swipe 4 1 down");
+			{
+				p.Do("ads notready");
+				p.Lose();
+				p.Do("Game Restart False", "ads ready");
+			}
+			p.Lose();
 			Assert.Contains("label: Watch a video to see the solution?", p.Screen);
-			p.Do("UnityAdsManager Yes", "wait 5");
+			p.Do("UnityAdsManager Yes", "wait 8");
 			Assert.StartsWith("panels: WinUI", Panels(p));
-			Assert.False(p.S.globals.askedSolution[7]);
+			Assert.False(p.S.globals.askedSolution[16]);
 		}
 	}
 

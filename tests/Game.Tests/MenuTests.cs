@@ -179,11 +179,12 @@ public class MenuTests
 	{
 		using (var p = new Play())
 		{
-			var mode = p.StartLevel(7);
-			p.Do("swipe 2 0 right", "Game Pause True");
+			var mode = p.StartLevel(16);
+			var m = new Level(LevelLoader.PackInfo.Get(16, DebugConfig.PackFile)).solution[0];
+			p.Do("swipe " + m.from.x + " " + m.from.y + (m.to.x > m.from.x ? " right" : " left"), "Game Pause True");
 			Assert.Contains("PauseUI", Panels(p));
 			Assert.DoesNotContain("RetryButton", Panels(p));
-			Assert.Contains("level: Forest 1-8", p.Screen);
+			Assert.Contains("level: Forest 1-17", p.Screen);
 			p.Do("Game Pause False");
 			Assert.Contains("RetryButton", Panels(p));
 			Assert.DoesNotContain("PauseUI", Panels(p));

@@ -12,7 +12,7 @@ public class MissingClassTests
 		using (var p = new Play())
 		{
 			int compared = 0;
-			foreach (int n in new[] { 15, 20, 31, 33 })
+			foreach (int n in new[] { 15, 19, 24, 32, 34 })
 			{
 				var mode = p.StartLevel(n);
 				foreach (var c in mode.cells.ToList())

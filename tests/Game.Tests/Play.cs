@@ -74,6 +74,14 @@ public static class PlayExtensions
 			}
 	}
 
+	/// <summary>Loses the level being played: its last move leaves no move and no three alike.</summary>
+	public static void Lose(this Play p)
+	{
+		p.SetBoard("P C P C P C ");
+		((Challenge)p.S.game.mode).moves = 1;
+		p.Do("swipe 5 0 left");
+	}
+
 	/// <summary>The board as SetBoard writes it, without flags.</summary>
 	public static string Board(this Play p)
 	{

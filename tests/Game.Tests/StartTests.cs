@@ -12,8 +12,8 @@ public class StartTests
 			Assert.StartsWith("panels: HomeUI", p.Screen);
 			p.Do("UIManager GoTo ModeUI", "tap");
 			Assert.Contains("TutoUI", p.Screen);
-			Assert.Equal(6, p.S.game.mode.cells.Count);
-			p.Do("TutoUI ClosePopup", "Game PlayNextStepTuto", "swipe 2 0 right");
+			Assert.Equal(LevelLoader.PackInfo.Get(0, DebugConfig.PackFile).b.Length, p.S.game.mode.cells.Count);
+			p.Do("TutoUI ClosePopup", "Game PlayNextStepTuto", "swipe 3 0 left");
 			Assert.Equal("panels: WinUI", p.Screen);
 			Assert.Equal(1, p.S.globals.lastUnlocked.val);
 			Assert.True(p.S.globals.finished_level[0]);
