@@ -352,7 +352,7 @@ public class Arcade : AbstractMode
             else
             {
                 Track("gameover");
-                Globals.I.arcade_BestScore.val = Mathf.Max(Globals.I.arcade_BestScore.val, score);
+                // UIManager.LostArcade keeps the best score, after comparing it with this one.
                 gs.ArcadeLost();
             }
         }

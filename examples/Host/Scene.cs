@@ -147,6 +147,17 @@ public class Scene
 		}
 
 		challenge.MagicNumber = 1;
+		// the arcade's per-stage tables, from the first stage (under 12 blocks cleared) to the fifth
+		var arcade = (Arcade)singletons[typeof(Arcade)];
+		arcade.max_colors = new[] { 3, 4, 4, 5, 6 };
+		arcade.spe = new float[] { 0, 5, 10, 15, 20 };
+		arcade.lock_vert = new float[] { 34, 34, 34, 34, 34 };
+		arcade.lock_horz = new float[] { 33, 33, 33, 33, 33 };
+		arcade.full_lock = new float[] { 33, 33, 33, 33, 33 };
+		arcade.AlertCurve = AnimationCurve.Linear(0, 0, 1, 1);
+		arcade.MusicCurve = AnimationCurve.Linear(0, 1, 1, 0.3f);
+		arcade.line = Obj("line", squareRoot, false);
+		arcade.line.AddComponent<ArcadeLine>();
 		achievements.achievments = AchievementEntries().ToArray();
 		foreach (var a in achievements.achievments)
 			a.transform.SetParent(ui.AchievementUI.transform, false);
@@ -177,7 +188,6 @@ public class Scene
 		}
 		globals.firstSignIn.defaultValue = true;
 		globals.showAsk4Rate.defaultValue = true;
-		globals.tutoArcade.defaultValue = true;
 		globals.volume_music.defaultValue = 1f;
 		globals.volume_sfx.defaultValue = 1f;
 	}

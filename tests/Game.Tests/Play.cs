@@ -20,6 +20,7 @@ public class Play : IDisposable
 	/// <summary>The program started again on the same saved progress.</summary>
 	public void Restart()
 	{
+		UnityEngine.Random.seed = 1;
 		S = Scene.Build();
 		Engine.Run(Program.Settle);
 	}
@@ -58,7 +59,12 @@ public static class PlayExtensions
 	public static void SetBoard(this Play p, params string[] rows)
 	{
 		var mode = p.S.game.mode;
-		mode.ClearLevel();
+		foreach (var c in mode.cells)
+		{
+			c.retry_sol_flagged = true;
+			UnityEngine.Object.Destroy(c.gameObject);
+		}
+		mode.cells.Clear();
 		Engine.Step(1f / 30f);
 		for (int r = 0; r < rows.Length; r++)
 			for (int x = 0; 2 * x < rows[r].Length; x++)
