@@ -101,6 +101,12 @@ public class Scene
 		tuto.hand = Obj("hand", canvas, false, typeof(RectTransform)).AddComponent<CursorScript>();
 		tuto.steps = TutorialSteps();
 		ui.LevelUI.AddComponent<LevelSelectorSlide>();
+		globals.CoinsLabel = new[] { ui.HomeUI, ui.LevelUI }.Select(g => Obj("coins", g, true, typeof(RectTransform)).AddComponent<Text>()).ToArray();
+		Obj("counter", Obj("badge", ui.HomeUI, true, typeof(Image)), true, typeof(Text)).AddComponent<AchievNotificationCounter>();
+		Obj("coins", ui.AchievementUI, true, typeof(Text)).AddComponent<GetPreference>().preference.fieldName = "coins";
+		var jackpot = Add<JackpotScript>(ui.JackpotUI);
+		jackpot._max = 10000;
+		jackpot.Buttons = new[] { 10, 25, 0 }.Select(pc => new AddButton { percentage = pc, priceT = Obj("price " + pc, ui.JackpotUI, true, typeof(Text)).GetComponent<Text>() }).ToArray();
 		Obj("progress", ui.HomeUI).AddComponent<Text>().gameObject.AddComponent<LevelProgression>().GetProg = true;
 		Obj("level", ui.PauseUI).AddComponent<Text>().gameObject.AddComponent<LevelProgression>();
 		// the back key: home asks to quit, the other menus go back
@@ -147,6 +153,8 @@ public class Scene
 		}
 
 		challenge.MagicNumber = 1;
+		ui.wonCoinsAmount_Challenge = Obj("wonCoinsAmount_Challenge", ui.WinUI, true, typeof(RectTransform), typeof(Text), typeof(AnimCoins)).GetComponent<Text>();
+		ui.wonCoinsAmount_Arcade = Obj("wonCoinsAmount_Arcade", ui.LostUI, true, typeof(RectTransform), typeof(Text), typeof(AnimCoins)).GetComponent<Text>();
 		// the arcade's per-stage tables, from the first stage (under 12 blocks cleared) to the fifth
 		var arcade = (Arcade)singletons[typeof(Arcade)];
 		arcade.max_colors = new[] { 3, 4, 4, 5, 6 };
@@ -263,7 +271,7 @@ public class Scene
 	/// <summary>
 	/// Fills what the inspector would: a null reference to a manager points at the scene's one, any
 	/// other null reference gets a plain new object named after the field, under the owner; empty
-	/// arrays of objects get three, and each audio reference gets a clip of one second.
+	/// arrays of the engine's objects get three, and each audio reference gets a clip of one second.
 	/// </summary>
 	void Wire(Component c)
 	{
@@ -276,7 +284,7 @@ public class Scene
 				if (ft == typeof(RefAudioClip)) ((RefAudioClip)v).clip = ((RefAudioClip)v).clip ?? new AudioClip(f.Name, 1f);
 				else if (ft == typeof(RefAudioClip[]) && ((Array)v).Length == 0)
 					f.SetValue(c, Enumerable.Range(0, 3).Select(i => new RefAudioClip { clip = new AudioClip(f.Name + " " + i, 1f) }).ToArray());
-				else if (ft.IsArray && ((Array)v).Length == 0 && typeof(UnityEngine.Object).IsAssignableFrom(ft.GetElementType()))
+				else if (ft.IsArray && ((Array)v).Length == 0 && typeof(UnityEngine.Object).IsAssignableFrom(ft.GetElementType()) && ft.GetElementType().Namespace?.StartsWith("UnityEngine") == true)
 				{
 					var a = Array.CreateInstance(ft.GetElementType(), 3);
 					for (int i = 0; i < 3; i++) a.SetValue(Make(ft.GetElementType(), f.Name + " " + i, c.gameObject), i);
@@ -292,7 +300,7 @@ public class Scene
 		if (t == typeof(GameObject)) return Obj(name, owner, false);
 		if (t == typeof(Sprite) || t == typeof(Material) || t == typeof(Mesh)) { var o = (UnityEngine.Object)Activator.CreateInstance(t); o.name = name; return o; }
 		if (t.IsAbstract || !typeof(Component).IsAssignableFrom(t)) return null;
-		var go = Obj(name, owner);
+		var go = typeof(Graphic).IsAssignableFrom(t) ? Obj(name, owner, true, typeof(RectTransform)) : Obj(name, owner);
 		var c = typeof(Transform).IsAssignableFrom(t) ? go.transform : go.AddComponent(t);
 		if (c is MonoBehaviour m) Wire(m);
 		return c;
@@ -308,9 +316,7 @@ public class Scene
 		In(ui.lostScore, ui.LostUI);
 		In(ui.LeftMovesText, ui.MovesPopUp);
 		In(ui.ComboText, ui.ComboLabel);
-		In(ui.wonCoinsAmount_Challenge, ui.WinUI);
 		In(ui.coins_Challenge, ui.WinUI);
-		In(ui.wonCoinsAmount_Arcade, ui.LostUI);
 		In(ui.coins_Arcade, ui.LostUI);
 		In(ui.level_pause.transform, ui.PauseUI);
 		In(ui.LockedPack.transform, ui.LevelUI);

@@ -1,5 +1,7 @@
 // Stand-in for the Android plug-in's static entry points: the store check (never Amazon here), the
-// ads banner header setting, and analytics dispatch (logged as a "track: …" line).
+// ads banner header setting, and analytics dispatch (logged as a "track: …" line and kept in
+// Tracked).
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace AndroidPlugin
@@ -16,6 +18,7 @@ namespace AndroidPlugin
 
 	public static class Analytics
 	{
-		public static void trackAndDispatch(string s) { Debug.Log("track: " + s); }
+		public static readonly List<string> Tracked = new List<string>();
+		public static void trackAndDispatch(string s) { Tracked.Add(s); Debug.Log("track: " + s); }
 	}
 }
