@@ -28,6 +28,9 @@ public class Scene
 	public static Scene Build()
 	{
 		Engine.Reset();
+		PluginScript.Reset();
+		CollectionEventManager.Reset();
+		Cloud.Reset();
 		Advertisement.Ready = true;
 		Advertisement.Result = ShowResult.Finished;
 		var s = new Scene();
@@ -56,7 +59,7 @@ public class Scene
 		var gameRoot = Obj("GameRoot", root);
 		var squareRoot = Obj("SquareRoot", gameRoot);
 		Obj("FXHolder", root);
-		var cam = Obj("Main Camera", root);
+		var cam = Obj("Camera", root);
 		cam.tag = "MainCamera";
 		cam.AddComponent<Camera>();
 		var camLerp = cam.AddComponent<LerpObject>();
@@ -171,10 +174,40 @@ public class Scene
 			a.transform.SetParent(ui.AchievementUI.transform, false);
 		Obj("label", achievements.ASPan = Obj("ASPan", achievements.gameObject, false)).AddComponent<Text>();
 
+		// settings, home extras and the visual components
+		var mute = Obj("mute", ui.SettingsUI, true, typeof(Toggle)).AddComponent<ToogleMusicPause>();
+		mute.GetComponent<Toggle>().onValueChanged.AddListener(on => mute.OnToggle());
+		home.tg_skip_anims = Obj("skip", ui.SettingsUI, true, typeof(Toggle)).GetComponent<Toggle>();
+		home.tg_skip_anims.onValueChanged.AddListener(on => home.ToggleSkip());
+		Obj("volume", ui.SettingsUI).AddComponent<SliderSound>();
+		Obj("version", ui.HomeUI, true, typeof(RectTransform), typeof(Text)).AddComponent<VersionNumber>();
+		Obj("rate", ui.HomeUI).AddComponent<KillMeIfNecessary>().onAmazon = true;
+		var ab = managers.AddComponent<ABTesting>();
+		ab.ngroups = 2;
+		ab.repartitions = new[] { 3, 1 };
+		ab.version = Application.version;
+		var events = Obj("EventSystem", root, true, typeof(UnityEngine.EventSystems.EventSystem), typeof(UnityEngine.EventSystems.TouchInputModule), typeof(TouchActivator));
+		UnityEngine.EventSystems.EventSystem.current = events.GetComponent<UnityEngine.EventSystems.EventSystem>();
+		cam.AddComponent<CameraTriggers>();
+		var whisp = anim.swampPlanet.gameObject.AddComponent<WhispScript>();
+		whisp.light_animator = Obj("light", anim.swampPlanet.gameObject, true, typeof(Animator), typeof(Light)).GetComponent<Animator>();
+		Obj("logo", ui.HomeUI, true, typeof(MeshFilter), typeof(MeshRenderer), typeof(EB_TextureSprite));
+		Obj("pause", ui.PauseUI).AddComponent<testenable>();
+
 		foreach (var go in Engine.Tree(root).ToList())
 			foreach (var c in go.GetComponents<MonoBehaviour>())
 				Wire(c);
 		Place();
+		anim.UFO.gameObject.AddComponent<UfoTriggers>();
+		anim.SkyLight.gameObject.AddComponent<PerformanceChecker>();
+		var clouds = anim.Clouds.gameObject.AddComponent<InfiniteRotate>();
+		clouds.RotateY = clouds.clockwise = true;
+		clouds.speed = 0.1f;
+		anim.skip.AddComponent<CanvasGroup>();
+		anim.skip.AddComponent<SkipScript>();
+		ui.unityAdsBtn.AddComponent<AdvancedButton>();
+		ui.unityAdsBtn.AddComponent<Image>();
+		ui.unityAdsBtn.AddComponent<UnityAdDisable>();
 
 		// what the scene starts with: the intro's animators off, the home planet's music silent
 		anim.UFO.enabled = anim.UFOLight.enabled = anim.CamAnim.enabled = false;

@@ -6,6 +6,8 @@ public class Cloud
 {
 	static Cloud _i;
 	public static Cloud I { get { return _i ?? (_i = new Cloud()); } }
+	/// <summary>Stand-in only: a new start of the program has no subscribers yet.</summary>
+	public static void Reset() { _i = null; }
 	public event Action OnSynchronized;
 	public void Synchronize() { OnSynchronized?.Invoke(); }
 }

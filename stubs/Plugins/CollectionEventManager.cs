@@ -8,6 +8,12 @@ public class CollectionEventManager
 	public static event Action eventGameServices_onSignInCanceled;
 	public static event Action eventGameServices_onSignInFailed;
 
+	/// <summary>Stand-in only: a new start of the program has no subscribers yet.</summary>
+	public static void Reset()
+	{
+		eventGameServices_onSignInSucceeded = eventGameServices_onSignInCanceled = eventGameServices_onSignInFailed = null;
+	}
+
 	internal static void RaiseSignInSucceeded() { eventGameServices_onSignInSucceeded?.Invoke(); }
 	internal static void RaiseSignInCanceled() { eventGameServices_onSignInCanceled?.Invoke(); }
 	internal static void RaiseSignInFailed() { eventGameServices_onSignInFailed?.Invoke(); }

@@ -14,6 +14,8 @@ public class PluginScript
 {
 	static PluginScript _instance;
 	public static PluginScript Instance { get { return _instance ?? (_instance = new PluginScript()); } }
+	/// <summary>Stand-in only: a new start of the program, signed out.</summary>
+	public static void Reset() { _instance = null; }
 
 	bool signedIn;
 	public readonly List<string> Tracked = new List<string>();

@@ -14,6 +14,14 @@ namespace UnityEngine.Events
 		public void RemoveAllListeners() { listeners.Clear(); }
 		public void Invoke() { foreach (var l in listeners.ToArray()) l(); }
 	}
+
+	[System.Serializable]
+	public class UnityEvent<T>
+	{
+		readonly List<System.Action<T>> listeners = new List<System.Action<T>>();
+		public void AddListener(System.Action<T> a) { listeners.Add(a); }
+		public void Invoke(T v) { foreach (var l in listeners.ToArray()) l(v); }
+	}
 }
 
 namespace UnityEngine.UI
@@ -35,9 +43,23 @@ namespace UnityEngine.UI
 		public float fillAmount { get { return _fill; } set { _fill = Mathf.Clamp01(value); } }
 	}
 
+	/// <summary>A toggle; a change of isOn raises onValueChanged, as the engine's does.</summary>
 	public class Toggle : Behaviour
 	{
-		public bool isOn;
+		[System.Serializable]
+		public class ToggleEvent : Events.UnityEvent<bool> { }
+		bool _isOn;
+		public ToggleEvent onValueChanged = new ToggleEvent();
+		public bool isOn
+		{
+			get { return _isOn; }
+			set
+			{
+				if (_isOn == value) return;
+				_isOn = value;
+				onValueChanged.Invoke(value);
+			}
+		}
 	}
 
 	public class Outline : Behaviour { }
