@@ -25,7 +25,7 @@ public class LevelCount : MonoBehaviour {
             Globals.I.LevelNum++;
             max++;
             i++;
-        } while (LevelLoader.PackInfo.Get(i-1, DebugConfig.PackFile) != null);
+        } while (LevelLoader.PackInfo.Get(i, DebugConfig.PackFile) != null);
 	Debug.Log("Il y a " + max + " niveaux !");
     }
 }

@@ -164,7 +164,8 @@ public class Solver
 
 		public override string ToString()
 		{
-			return move.ToString();
+			// The first state has no move; its text is asked for when a dictionary lookup misses.
+			return move == null ? string.Empty : move.ToString();
 		}
 
 		public int Length

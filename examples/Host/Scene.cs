@@ -76,6 +76,7 @@ public class Scene
 		Add<SoundEventManager>(managers);
 		Add<FXManager>(managers);
 		Add<LevelManager>(managers);
+		managers.AddComponent<LevelCount>();
 		var gameObj = Obj("Game", root);
 		game = Add<GameScript>(gameObj);
 		challenge = Add<Challenge>(gameObj);
