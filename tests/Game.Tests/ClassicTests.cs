@@ -32,6 +32,10 @@ public class ClassicTests
 			p.Do("swipe 2 0 right");
 			Assert.Equal("", p.Board());
 			Assert.Equal(1, mode.moves);
+			// the cleared blocks are counted, the ones of the level's own board were not
+			Assert.Equal(6, p.S.globals.deleted_boxes_total.val);
+			Assert.Equal(3, p.S.globals.deleted_boxes_color[0]);
+			Assert.Equal(6, p.S.globals.deleted_boxes_type[0]);
 			Assert.True(p.S.globals.finished_level[16]);
 			Assert.Equal(17, p.S.globals.lastUnlocked.val);
 			Assert.Contains("challenge/goodjob/001-017/001", PluginScript.Instance.Tracked);
