@@ -107,7 +107,7 @@ public class SoundEventManager : MonoBehaviour
 	/// </summary>
 	public void PlayLoop(AudioClipConfig cfg, Action onStarted, float fadeIn, float startTime)
 	{
-		StopAllFades(cfg);
+		StopFade(cfg);
 		cfg.music = true;
 		cfg.source.loop = true;
 		cfg.source.Play();
@@ -148,14 +148,14 @@ public class SoundEventManager : MonoBehaviour
 
 	public void StopLoopNow(AudioClipConfig cfg, float unused)
 	{
-		StopAllFades(cfg);
+		StopFade(cfg);
 		cfg.source.Stop();
 		cfg.fade = 1f;
 	}
 
 	Dictionary<AudioClipConfig, IEnumerator> fades = new Dictionary<AudioClipConfig, IEnumerator>();
 
-	void StopAllFades(AudioClipConfig cfg)
+	void StopFade(AudioClipConfig cfg)
 	{
 		IEnumerator f;
 		if (fades.TryGetValue(cfg, out f))
@@ -167,7 +167,7 @@ public class SoundEventManager : MonoBehaviour
 
 	void StartFade(AudioClipConfig cfg, float from, float to, float duration, bool stop)
 	{
-		StopAllFades(cfg);
+		StopFade(cfg);
 		IEnumerator f = Fade(cfg, from, to, duration, stop);
 		fades[cfg] = f;
 		StartCoroutine(f);

@@ -71,14 +71,13 @@ public static class Program
 				else return "unknown ads setting: " + line;
 				return null;
 			case "swipe":
-				return Swipe(scene, w);
+				return Swipe(scene, line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
 		}
 		return UIEvent(scene, line);
 	}
 
-	static string Swipe(Scene scene, string[] w)
+	static string Swipe(Scene scene, string[] parts)
 	{
-		var parts = string.Join(" ", w).Split(' ');
 		int x, y;
 		if (parts.Length != 4 || !int.TryParse(parts[1], out x) || !int.TryParse(parts[2], out y)) return "usage: swipe <x> <y> <left|right|up|down>";
 		var cell = scene.game.mode == null ? null : scene.game.mode[x, y];
