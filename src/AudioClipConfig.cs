@@ -5,7 +5,6 @@ using UnityEngine;
 /// </summary>
 public class AudioClipConfig
 {
-	public RefAudioClip clip;
 	public AudioSource source;
 	public float globalMulVolume = 1f;
 	public float fade = 1f;

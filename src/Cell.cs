@@ -65,7 +65,7 @@ public class Cell : MonoBehaviour
 	/// </summary>
 	public bool canMoveTo(int dx, int dy)
 	{
-		if (locked || (only_horizontal && dy != 0) || (only_vertical && dx != 0))
+		if (LockedFor(dx, dy))
 			return false;
 		return l.inbounds(x + dx, y + dy) && l.inbounds(x + dx, y + dy + h - 1);
 	}
@@ -106,16 +106,16 @@ public class Cell : MonoBehaviour
 		List<Cell> toMoveInverse = new List<Cell>();
 		Collect(this, dx, dy, invx, invy, toMove, toMoveInverse);
 
+		if (toMoveInverse.Count == 0 && dy != 0)
+			return false;
 		foreach (Cell c in toMove)
 		{
-			if (c.locked || (c.only_horizontal && dy != 0) || (c.only_vertical && dx != 0))
-				return false;
-			if (toMoveInverse.Count == 0 && dy != 0)
+			if (c.LockedFor(dx, dy))
 				return false;
 		}
 		foreach (Cell c in toMoveInverse)
 		{
-			if (c.locked || (c.only_horizontal && dy != 0) || (c.only_vertical && dx != 0))
+			if (c.LockedFor(dx, dy))
 				return false;
 		}
 		foreach (Cell c in toMove)
@@ -138,6 +138,14 @@ public class Cell : MonoBehaviour
 		SoundEventManager.I.Play(AudioCollection.I.sfx_ingame_swap_square);
 		FXManager.Swap(dx, dy, transform.position);
 		return true;
+	}
+
+	/// <summary>
+	/// True when the lock flags forbid a move along (dx, dy).
+	/// </summary>
+	bool LockedFor(int dx, int dy)
+	{
+		return locked || (only_horizontal && dy != 0) || (only_vertical && dx != 0);
 	}
 
 	/// <summary>

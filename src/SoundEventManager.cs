@@ -37,7 +37,6 @@ public class SoundEventManager : MonoBehaviour
 		if (!configs.TryGetValue(r, out cfg))
 		{
 			cfg = new AudioClipConfig();
-			cfg.clip = r;
 			cfg.source = gameObject.AddComponent<AudioSource>();
 			cfg.source.clip = r.clip;
 			configs[r] = cfg;
