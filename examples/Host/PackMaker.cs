@@ -1,7 +1,8 @@
 // Makes the level pack with the game's own generator (LevelManager.GenerateRandomLevel) and writer
 // (PackInfo.Set): 40 levels, two packs of 20, from 3 blocks and 2 colours up, each kept only when
 // its stored solution, replayed with LevelManager.StaticMove, clears it. The first six are the
-// tutorial levels, whose last move, left to the player, must be one step along one axis.
+// tutorial levels, whose last move, left to the player, must be one step along one axis; the last
+// three of them also have moves before it, which the tutorial plays itself.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -24,7 +25,7 @@ public static class PackMaker
 				lm.ratio_locked = i < 15 ? 0 : 20;
 				int min = 3 + i / 3;
 				Level l = LevelManager.GenerateRandomLevel(min, min + 2, Math.Min(2 + i / 8, 6));
-				if (l == null || l.solution.Count == 0 || !Clears(l) || i < TutorialLevels && !OneStep(l.solution[l.solution.Count - 1]))
+				if (l == null || l.solution.Count == 0 || !Clears(l) || i < TutorialLevels && !Tutorial(i, l))
 					continue;
 				var li = l.ConvertToLevelInfo();
 				li.w = 7;
@@ -37,6 +38,11 @@ public static class PackMaker
 				break;
 			}
 		PackInfo.Set(levels.ToArray(), file);
+	}
+
+	static bool Tutorial(int i, Level l)
+	{
+		return OneStep(l.solution[l.solution.Count - 1]) && (i < TutorialLevels - 3 || l.solution.Count > 1);
 	}
 
 	public static bool OneStep(Move m)

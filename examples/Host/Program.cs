@@ -146,6 +146,11 @@ public static class Program
 			.Concat(new[] { scene.ads.PopUp, scene.rate.animPanel, scene.achievements.ASPan, scene.tuto.hand.gameObject, scene.challenge.sp.gameObject, scene.challenge.sp_ui.gameObject })
 			.Where(g => g.activeInHierarchy).Select(g => g.name);
 		sb.AppendLine("panels: " + string.Join(", ", panels));
+		if (scene.tuto.hand.gameObject.activeInHierarchy)
+		{
+			Cell.Coord from = scene.tuto.GetPlayerMove(-1), to = scene.tuto.GetPlayerEnd(-1);
+			sb.AppendLine("hand: " + from.x + " " + from.y + " -> " + to.x + " " + to.y);
+		}
 		foreach (var t in Engine.Tree(scene.canvas).Select(g => g.GetComponent<Text>()).Where(t => t != null && t.isActiveAndEnabled && t.text.Length > 0))
 			sb.AppendLine("  " + t.name + ": " + t.text.Replace("\n", " / "));
 		var mode = scene.game.mode;

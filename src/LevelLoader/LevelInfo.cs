@@ -267,8 +267,9 @@ namespace LevelLoader
             }
             // write file
             FileInfo fi = new FileInfo(pFileName);
-            // The whole pack is built in memory first and then written in one call.
-            using (FileStream f = fi.OpenWrite())
+            // The whole pack is built in memory first and then written in one call, replacing any
+            // older file whole.
+            using (FileStream f = fi.Create())
             {
                 byte[] d = bw.ToByteArray();
                 f.Write(d, 0, d.Length);

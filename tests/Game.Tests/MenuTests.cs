@@ -153,16 +153,19 @@ public class MenuTests
 	{
 		using (var p = new Play())
 		{
-			int level = p.S.tuto.steps[1].lvl_id;
+			int level = p.S.tuto.steps[5].lvl_id;
 			var mode = p.StartLevel(level);
 			Assert.Equal("panels: TutoUI", Panels(p));
 			Assert.Equal("tuto " + level, p.S.tuto.img.sprite.name);
 			p.Do("TutoUI UpdateLabel");
-			Assert.Contains("txt: Blocks fall when nothing holds them.", p.Screen);
-			p.Do("TutoUI ClosePopup", "Game PlayNextStepTuto");
-			Assert.Contains("hand", Panels(p));
-			var m = new Level(LevelLoader.PackInfo.Get(level, DebugConfig.PackFile)).solution.Last();
+			Assert.Contains("txt: Follow the hand to clear the board.", p.Screen);
+			p.Do("TutoUI ClosePopup");
 			string board = p.Board();
+			p.Do("Game PlayNextStepTuto");
+			Assert.NotEqual(board, p.Board());
+			var m = new Level(LevelLoader.PackInfo.Get(level, DebugConfig.PackFile)).solution.Last();
+			Assert.Contains("hand: " + m.from.x + " " + m.from.y + " -> " + m.to.x + " " + m.to.y, p.Screen);
+			board = p.Board();
 			var other = mode.cells.First(c => c.x != m.from.x || c.y != m.from.y);
 			string right = m.to.x > m.from.x ? "right" : m.to.x < m.from.x ? "left" : m.to.y > m.from.y ? "up" : "down";
 			string wrong = right == "left" ? "right" : "left";
