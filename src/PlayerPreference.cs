@@ -13,16 +13,6 @@ public class PlayerPreference
 	public int defaultValue;
 	List<Action> onChange = new List<Action>();
 
-	public PlayerPreference()
-	{
-	}
-
-	public PlayerPreference(string _key, int _default)
-	{
-		key = _key;
-		defaultValue = _default;
-	}
-
 	public int val
 	{
 		get { return PlayerPrefs.GetInt(key, defaultValue); }

@@ -10,15 +10,6 @@ public class PlayerPreferenceArrayBoolPackaged
 {
 	public string key;
 
-	public PlayerPreferenceArrayBoolPackaged()
-	{
-	}
-
-	public PlayerPreferenceArrayBoolPackaged(string _key)
-	{
-		key = _key;
-	}
-
 	public bool this[int i]
 	{
 		get

@@ -12,15 +12,6 @@ public class PlayerPreferenceArrayIntPackaged
 	public string key;
 	List<Action> onChange = new List<Action>();
 
-	public PlayerPreferenceArrayIntPackaged()
-	{
-	}
-
-	public PlayerPreferenceArrayIntPackaged(string _key)
-	{
-		key = _key;
-	}
-
 	List<int> Load()
 	{
 		List<int> values = new List<int>();

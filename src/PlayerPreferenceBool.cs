@@ -10,16 +10,6 @@ public class PlayerPreferenceBool
 	public string key;
 	public bool defaultValue;
 
-	public PlayerPreferenceBool()
-	{
-	}
-
-	public PlayerPreferenceBool(string _key, bool _default)
-	{
-		key = _key;
-		defaultValue = _default;
-	}
-
 	public bool val
 	{
 		get { return PlayerPrefs.GetInt(key, defaultValue ? 1 : 0) != 0; }

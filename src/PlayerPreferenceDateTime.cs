@@ -10,15 +10,6 @@ public class PlayerPreferenceDateTime
 {
 	public string key;
 
-	public PlayerPreferenceDateTime()
-	{
-	}
-
-	public PlayerPreferenceDateTime(string _key)
-	{
-		key = _key;
-	}
-
 	public DateTime val
 	{
 		get

@@ -10,16 +10,6 @@ public class PlayerPreferenceFloat
 	public string key;
 	public float defaultValue;
 
-	public PlayerPreferenceFloat()
-	{
-	}
-
-	public PlayerPreferenceFloat(string _key, float _default)
-	{
-		key = _key;
-		defaultValue = _default;
-	}
-
 	public float val
 	{
 		get { return PlayerPrefs.GetFloat(key, defaultValue); }

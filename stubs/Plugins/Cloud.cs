@@ -1,5 +1,5 @@
 // Stand-in for the cloud-save service: there is no remote save here, so OnSynchronized is never
-// raised by itself.
+// raised.
 using System;
 
 public class Cloud
@@ -9,5 +9,4 @@ public class Cloud
 	/// <summary>Stand-in only: a new start of the program has no subscribers yet.</summary>
 	public static void Reset() { _i = null; }
 	public event Action OnSynchronized;
-	public void Synchronize() { OnSynchronized?.Invoke(); }
 }

@@ -15,6 +15,4 @@ public class CollectionEventManager
 	}
 
 	internal static void RaiseSignInSucceeded() { eventGameServices_onSignInSucceeded?.Invoke(); }
-	internal static void RaiseSignInCanceled() { eventGameServices_onSignInCanceled?.Invoke(); }
-	internal static void RaiseSignInFailed() { eventGameServices_onSignInFailed?.Invoke(); }
 }

@@ -47,7 +47,6 @@ namespace UnityEngine
 		public void SetFloat(string n, float v) { floats[n] = v; }
 		public float GetFloat(string n) { return floats.TryGetValue(n, out var v) ? v : 0f; }
 		public void SetColor(string n, Color c) { colors[n] = c; }
-		public Color GetColor(string n) { return colors.TryGetValue(n, out var v) ? v : Color.white; }
 	}
 
 	public class Texture : Object
