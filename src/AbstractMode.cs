@@ -208,7 +208,7 @@ public abstract class AbstractMode : MonoBehaviour {
 		//finish
 		for(int x = 0; x < sx; x++)
 		{
-			for(int y = sy-1; y >= 1 ; y--)
+			for(int y = sy-1; y >= 0 ; y--)
 			{
 				if(this[x,y])
 				{

@@ -195,13 +195,13 @@ public class Arcade : AbstractMode
                 // returns 0 and falls to the first branch.
                 rb = UnityEngine.Random.Range(0, (int)(lock_vert[ind] + lock_horz[ind] + full_lock[ind]));
                 if (rb < lock_vert[ind])
-                    c.SetFullLocked();
+                    c.SetOnlyVertical();
 
                 else if (rb < (lock_vert[ind] + lock_horz[ind]))
                     c.SetOnlyHorizontal();
 
                 else if (rb < (lock_vert[ind] + lock_horz[ind] + full_lock[ind]))
-                    c.SetOnlyVertical();
+                    c.SetFullLocked();
             }
         }
         // New boxes are created at y = -1, so raising every cell by one puts the fresh row at 0

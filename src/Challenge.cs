@@ -630,10 +630,7 @@ public class Challenge : AbstractMode
 
             // Negative coordinates indicate the end-of-tutorial marker
             if (m.from.x < 0)
-            {
-                locked = false;
-                yield break;
-            }
+                break;
 
             Cell c1 = this[m.from.x, m.from.y];
             Cell c2 = this[m.to.x, m.to.y];
@@ -940,7 +937,7 @@ public class Challenge : AbstractMode
             {
                 // The sprite x is mapped from the move panel position by the ratio 20.8 / -234.43.
                 float x = MovePanel[1].transform.localPosition.x * 20.8f / -234.43f;
-                sp.target = new Vector3(x, 135.5f, 230f);
+                sp_ui.target = new Vector3(x, 135.5f, 230f);
             }
             else
             {

@@ -118,9 +118,7 @@ public class Level
 		int hash = 0;
 		for(int i = 0; i < ToGenerate.Count; ++i)
 		{
-			// Depends on list order, so two levels that are equal under Equals can have different
-			// hashes.
-			hash += (i + 100)*(ToGenerate[i].x + ToGenerate[i].y*7)*ToGenerate[i].color;
+			hash += (ToGenerate[i].x + ToGenerate[i].y*7 + 100)*(ToGenerate[i].x + ToGenerate[i].y*7)*ToGenerate[i].color;
 		}
 		return hash;
 	}

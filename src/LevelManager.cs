@@ -997,7 +997,7 @@ public class LevelManager : MonoBehaviour
     /// </summary>
     private void SetColors(Level l)
     {
-        while (SetColors_aux(l) && ncolors(l) > _colors)
+        while (ncolors(l) > _colors && SetColors_aux(l))
         {
         }
 

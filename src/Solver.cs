@@ -71,7 +71,7 @@ public class Solver
 			}catch(KeyNotFoundException){}
 			dict[s] = step;
 		}
-		if( step > max )
+		if( step >= max )
 			return null;
 
 		State shortest = null;

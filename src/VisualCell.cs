@@ -67,13 +67,14 @@ public class VisualCell : MonoBehaviour
 
     void OnMouseUp()
     {
+        bool swiping = dragging;
         dragging = false;
         boxCell.anim.SetTrigger("Open");
         boxCell.Invoke("CallAnimator", Random.Range(2f, 20f));
-        // A release within 0.75 s counts as a swipe, but only in arcade mode; the dominant axis of
-        // the total movement picks a one-step move. The axis already locked during the drag blocks
-        // the other one.
-        if (Time.timeSinceLevelLoad - timedown < 0.75f && Globals.I.mode == Enums.Mode.ARCADE)
+        // A release within 0.75 s of a drag that has not moved the block yet counts as a swipe, but
+        // only in arcade mode; the dominant axis of the total movement picks a one-step move. The
+        // axis already locked during the drag blocks the other one.
+        if (swiping && Time.timeSinceLevelLoad - timedown < 0.75f && Globals.I.mode == Enums.Mode.ARCADE)
         {
             Vector3 uppos = Input.mousePosition;
             float x = uppos.x - SelectionPosition.x;

@@ -109,6 +109,17 @@ public class ArcadeTests
 			Engine.Send(visual, "OnMouseUp");
 			Engine.Run(3);
 			Assert.Equal("C", p.Board());
+			// a drag that has already moved the block is no swipe when released
+			p.SetBoard("P       C ");
+			visual = mode[0, 0].GetComponent<VisualCell>();
+			Input.mousePosition = new Vector3(100, 100);
+			Engine.Send(visual, "OnMouseDown");
+			Input.mousePosition = new Vector3(180, 100);
+			Engine.Send(visual, "OnMouseDrag");
+			Engine.Run(0.5f);
+			Engine.Send(visual, "OnMouseUp");
+			Engine.Run(3);
+			Assert.Equal(".P..C", p.Board());
 			p.SetBoard("P P C P C C ");
 			p.Do("swipe 2 0 right");
 			Assert.Equal("", p.Board());

@@ -45,6 +45,16 @@ public class AuthoringTests
 			Assert.True(moves.Count <= l.solution.Count);
 			Assert.True(Clears(l, moves));
 		}
+
+		// one move clears the row, though a two-move way is met first
+		var one = new Level(new PackInfo.LevelInfo { w = 7, h = 7, b = new[] {
+			new PackInfo.BlocInfo { x = 0, y = 0, w = 1, h = 1, c = PackInfo.BlocInfoColor.ColorRed },
+			new PackInfo.BlocInfo { x = 1, y = 0, w = 1, h = 1, c = PackInfo.BlocInfoColor.ColorRed },
+			new PackInfo.BlocInfo { x = 3, y = 0, w = 1, h = 1, c = PackInfo.BlocInfoColor.ColorRed } },
+			m = new[] { new PackInfo.MoveInfo { ax = 3, ay = 0, bx = 2, by = 0 } } });
+		var shortest = Solver.Solve(one);
+		Assert.Single(shortest);
+		Assert.True(Clears(one, shortest));
 	}
 
 	[Fact]
@@ -103,6 +113,7 @@ public class AuthoringTests
 		copy.ToGenerate.Reverse();
 		copy.solution.Clear();
 		Assert.True(copy.Equals(l));
+		Assert.Equal(l.GetHashCode(), copy.GetHashCode());
 		copy.ToGenerate[0].y++;
 		Assert.False(copy.Equals(l));
 		Assert.Equal(0, l.ToGenerate[2].y);

@@ -178,6 +178,24 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void TutorialEndMarkerStillShowsTheHandAndCountsThePlayersWin()
+	{
+		using (var p = new Play())
+		{
+			int level = p.S.tuto.steps[5].lvl_id;
+			p.StartLevel(level);
+			p.Do("TutoUI ClosePopup");
+			p.S.tuto.steps[5].auto_move.Add(new Move(new Cell.Coord(-1, -1), new Cell.Coord(-1, -1)));
+			p.Do("Game PlayNextStepTuto");
+			var m = new Level(LevelLoader.PackInfo.Get(level, DebugConfig.PackFile)).solution.Last();
+			Assert.Contains("hand: " + m.from.x + " " + m.from.y + " -> " + m.to.x + " " + m.to.y, p.Screen);
+			p.Do("swipe " + m.from.x + " " + m.from.y + (m.to.x > m.from.x ? " right" : m.to.x < m.from.x ? " left" : m.to.y > m.from.y ? " up" : " down"));
+			Assert.StartsWith("panels: WinUI", p.Screen);
+			Assert.True(p.S.globals.finished_level[level]);
+		}
+	}
+
+	[Fact]
 	public void PauseAndReturnHome()
 	{
 		using (var p = new Play())
