@@ -6,17 +6,16 @@ public class ABTesting : MonoBehaviour
     public int ngroups;
     public int[] repartitions;
 
-    int group_ = 0;
+    int group_ = -1;
     public int group
     {
         get
         {
-            // Zero doubles as "not yet assigned", so the first group is indistinguishable from an
-            // unset value and is redrawn on each new component.
-            if(group_ == 0)
+            // -1 stands for "not yet assigned", so a stored group 0 is kept like any other.
+            if(group_ == -1)
             {
-                group_ = PlayerPrefs.GetInt("abtesting_group");
-                if(group_ == 0)
+                group_ = PlayerPrefs.GetInt("abtesting_group", -1);
+                if(group_ == -1)
                 {
                     int t = 0;
                     foreach(var r in repartitions)

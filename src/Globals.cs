@@ -14,7 +14,7 @@ public class Globals : MonoBehaviour {
 	public Level level;
 
 	public Text[] CoinsLabel;
-	bool use_coins;
+	[SerializeField] bool use_coins;
 	public int LevelNum;
 	public int PackNum;
 	public int maxLevel;

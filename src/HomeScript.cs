@@ -39,13 +39,19 @@ public class HomeScript : MonoBehaviour {
 		tg_skip_anims.isOn = Globals.I.skipAnims.val;
 	}
 
+	void OnDestroy() {
+		CollectionEventManager.eventGameServices_onSignInSucceeded -= UpdateGPGS;
+		CollectionEventManager.eventGameServices_onSignInCanceled -= UpdateGPGS;
+		CollectionEventManager.eventGameServices_onSignInFailed -= UpdateGPGS;
+	}
+
 	public void Connect(){
 		if(PluginScript.Instance.isSignedIn()){
 			PluginScript.Instance.GPGSLogout();
 			PluginScript.Instance.track("home/logoutgpgs");
 		}else{
 			PluginScript.Instance.GPGSLogin();
-			PluginScript.Instance.track("home/logoutgpgs");
+			PluginScript.Instance.track("home/logingpgs");
 		}
 	}
 

@@ -19,7 +19,7 @@ public class LevelSelectorSlide : MonoBehaviour, IPointerDownHandler, IPointerUp
 		// mid-animation.
 		if(AnimationManager.I.animating)return;
 		end_pos = eventData.position;
-		if(Mathf.Abs(Vector3.Distance(begin_pos,end_pos))>50)
+		if(Mathf.Abs(end_pos.x - begin_pos.x)>50)
 		{
 			SoundEventManager.I.Play(AudioCollection.I.sfx_menu_slide);
 			if(begin_pos.x < end_pos.x)

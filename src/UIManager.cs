@@ -354,6 +354,7 @@ public class UIManager : MonoBehaviour {
 			if (Globals.I.LevelNum < 6) {
 				I.wonCoinsAmount_Challenge.transform.parent.gameObject.SetActive(false);
 			} else {
+				I.wonCoinsAmount_Challenge.transform.parent.gameObject.SetActive(true);
                 I.wonCoinsAmount_Challenge.text = "+" + s.ToString();
 				I.wonCoinsAmount_Challenge.GetComponent<AnimCoins>().Launch();
 				// Coins are shown counting up over 3 seconds from the stored total by s.
@@ -438,7 +439,7 @@ public class UIManager : MonoBehaviour {
 		if (Globals.UseCoins) {
             I.wonCoinsAmount_Arcade.text = "+" + score.ToString();
 			I.wonCoinsAmount_Arcade.GetComponent<AnimCoins>().Launch();
-			I.StartCoroutine(Globals.LerpCoins(Globals.I.coins.val, 100, I.coins_Arcade, 3.0f));
+			I.StartCoroutine(Globals.LerpCoins(Globals.I.coins.val, score, I.coins_Arcade, 3.0f));
 		}
 	}
 

@@ -218,7 +218,6 @@ public class UnityAdsManager : MonoBehaviour
         videoOK = () => { };
         videoOK += AnimationManager.I.BuyPack;
         videoNOK = () => { };
-        videoNOK = gs.Lost;
         NoButton.text = TextManager.translate["res_quit_no"];
         Yes();
     }

@@ -157,7 +157,7 @@ public class Scene
 		}
 
 		challenge.MagicNumber = 1;
-		ui.wonCoinsAmount_Challenge = Obj("wonCoinsAmount_Challenge", ui.WinUI, true, typeof(RectTransform), typeof(Text), typeof(AnimCoins)).GetComponent<Text>();
+		ui.wonCoinsAmount_Challenge = Obj("wonCoinsAmount_Challenge", Obj("reward", ui.WinUI), true, typeof(RectTransform), typeof(Text), typeof(AnimCoins)).GetComponent<Text>();
 		ui.wonCoinsAmount_Arcade = Obj("wonCoinsAmount_Arcade", ui.LostUI, true, typeof(RectTransform), typeof(Text), typeof(AnimCoins)).GetComponent<Text>();
 		// the arcade's per-stage tables, from the first stage (under 12 blocks cleared) to the fifth
 		var arcade = (Arcade)singletons[typeof(Arcade)];

@@ -121,6 +121,30 @@ public class AchievementAndCoinTests
 	}
 
 	[Fact]
+	public void WinsAndArcadeLossesShowTheCoinsTheyGive()
+	{
+		using (var p = new Play())
+		{
+			UseCoins(p);
+			p.Do("UIManager GoTo ModeUI", "tap", "TutoUI ClosePopup", "Game PlayNextStepTuto", "swipe 3 0 left");
+			Assert.DoesNotContain("wonCoinsAmount_Challenge", p.Screen);
+			p.StartLevel(7);
+			p.SetBoard("P P   P ");
+			p.Do("swipe 3 0 left");
+			Assert.Contains("wonCoinsAmount_Challenge: +", p.Screen);
+
+			p.S.globals.tutoArcade.val = true;
+			p.Do("Game StartArcade");
+			int coins = p.S.globals.coins.val, score = ((Arcade)p.S.game.mode).GetScore() + 7;
+			typeof(Arcade).GetField("_score", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(p.S.game.mode, score);
+			p.S.game.ArcadeLost();
+			Engine.Step(0.1f);
+			Assert.Contains("coins_Arcade: " + coins, p.Screen);
+			Assert.Contains("wonCoinsAmount_Arcade: +" + score, p.Screen);
+		}
+	}
+
+	[Fact]
 	public void JackpotTakesCoinsAndAsksTheServerForThePot()
 	{
 		var listener = new HttpListener();

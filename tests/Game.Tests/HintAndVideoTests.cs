@@ -180,8 +180,11 @@ public class HintAndVideoTests
 			p.Do("UnityAdsManager Yes");
 			Assert.Contains("BuyPopUp", Panels(p));
 
-			int shown = UnityEngine.Advertisements.Advertisement.ShowCount;
 			p.S.ui.current_pack = 1;
+			p.Do("ads Skipped", "UnityAdsManager AskForUnlockPack", "ads Finished");
+			Assert.False(p.S.globals.unlocked_packed[1]);
+			Assert.DoesNotContain("LostUI", Panels(p));
+			int shown = UnityEngine.Advertisements.Advertisement.ShowCount;
 			p.Do("UnityAdsManager AskForUnlockPack");
 			Assert.True(p.S.globals.unlocked_packed[1]);
 			Assert.Equal(shown + 1, UnityEngine.Advertisements.Advertisement.ShowCount);

@@ -126,6 +126,23 @@ public class SoundAndVisualTests
 			Assert.True(SoundEventManager.I.findcfg(AudioCollection.I.logo_sound).isPlaying);
 			p.Do("HomeUI Quit");
 			Assert.True(Engine.QuitRequested);
+
+			// a removed home screen no longer hears sign-in; a drawn group 0 stays
+			p.Do("HomeUI Connect");
+			var icon = home.icn_gamecenter;
+			UnityEngine.Object.Destroy(home);
+			Engine.Step(0.1f);
+			icon.sprite = null;
+			PluginScript.Instance.GPGSLogin();
+			Assert.Null(icon.sprite);
+			PlayerPrefs.SetInt("abtesting_group", 0);
+			var go = new GameObject("ab");
+			go.SetActive(false);
+			var ab = go.AddComponent<ABTesting>();
+			ab.ngroups = 2;
+			ab.repartitions = new[] { 0, 1 };
+			go.SetActive(true);
+			Assert.Equal(0, ab.group);
 		}
 	}
 
