@@ -149,7 +149,7 @@ public class AnimationManager : MonoBehaviour
         SkyColor target = next == mysteriousPlanet ? planets3D[tmp].GetSkyColor(UIManager.I.current_pack - 1) : planets3D[current_planet].GetSkyColor(UIManager.I.current_pack);
         Color targetLight =  next == mysteriousPlanet ? planets3D[tmp].GetLightColor(UIManager.I.current_pack - 1) : planets3D[current_planet].GetLightColor(UIManager.I.current_pack);
 
-        StartCoroutine(LerpColor(planets3D[tmp].GetSkyColor(UIManager.I.current_pack - 1), target, planets3D[tmp].GetLightColor(UIManager.I.current_pack - 1), targetLight, animator));
+        StartCoroutine(LerpColor(planets3D[tmp].GetSkyColor(UIManager.I.current_pack - 1), target, planets3D[tmp].GetLightColor(UIManager.I.current_pack - 1), targetLight, true, animator));
         StartCoroutine(MoveSquares(planets3D[tmp].transform, next.transform));
 
         chapter.text = TextManager.translate["res_chapter"].Replace("%1s", (UIManager.I.current_pack + 1).ToString());
@@ -439,12 +439,12 @@ public class AnimationManager : MonoBehaviour
         while (t < PlanetTransition_Duration)
         {
             t += Time.deltaTime;
-            Sky.material.SetFloat("_percent", Mathf.Lerp(from.percent, to.percent, t));
-            Sky.material.SetColor("_Color", Color.Lerp(from.tint, to.tint, t));
-            SkyLight.color = Color.Lerp(fromL, toL, t);
+            Sky.material.SetFloat("_percent", Mathf.Lerp(from.percent, to.percent, t / PlanetTransition_Duration));
+            Sky.material.SetColor("_Color", Color.Lerp(from.tint, to.tint, t / PlanetTransition_Duration));
+            SkyLight.color = Color.Lerp(fromL, toL, t / PlanetTransition_Duration);
             foreach (LerpObject p2d in planets2D)
             {
-                p2d.GetComponent<MeshRenderer>().material.SetColor("_Planet_color", Color.Lerp(pool2D[previous_2dpool]._color, pool2D[current_2dpool]._color, t));
+                p2d.GetComponent<MeshRenderer>().material.SetColor("_Planet_color", Color.Lerp(pool2D[previous_2dpool]._color, pool2D[current_2dpool]._color, t / PlanetTransition_Duration));
             }
             ApplyCloudSpeed(t, right);
 
@@ -654,7 +654,7 @@ public class AnimationManager : MonoBehaviour
         {
             if (!Globals.I.unlocked_packed[UIManager.I.current_pack])
             {
-                planets3D[Mathf.Max(current_planet - 1, 0)].DisableMusic();
+                planets3D[(current_planet + planets3D.Length - 1) % planets3D.Length].DisableMusic();
             }
             else
             {
@@ -676,7 +676,7 @@ public class AnimationManager : MonoBehaviour
         {
             if (!Globals.I.unlocked_packed[UIManager.I.current_pack])
             {
-                StartCoroutine(planets3D[Mathf.Max(current_planet - 1, 0)].EnableMusic(f));
+                StartCoroutine(planets3D[(current_planet + planets3D.Length - 1) % planets3D.Length].EnableMusic(f));
             }
             else
             {

@@ -53,15 +53,13 @@ public class ColorHsl
         // For grey (max equals min) c_rgb is 0 and the division gives NaN; the int cast then
         // yields an undefined hue, while saturation is set to 0 below.
         if (max_rgb == c.r)
-            _hh = (((c.g - c.b) / c_rgb) % 6);
+            _hh = (((c.g - c.b) / c_rgb) + 6) % 6;
         else if (max_rgb == c.g)
             _hh = ((c.b - c.r) / c_rgb) + 2;
         else if (max_rgb == c.b)
             _hh = ((c.r - c.g) / c_rgb) + 4;
 
-        // The hue is truncated to whole degrees. A red-max colour with b above g gives a negative
-        // remainder, so the result can be below 0, which the h setter would clamp but this
-        // constructor does not.
+        // The hue is truncated to whole degrees; a red-max colour with b above g wraps to 300 to 360.
         _h = (int) (60 * _hh);
 
         if (c_rgb == 0)
@@ -142,8 +140,7 @@ public class ColorHsl
     public Color getRGBColor()
     {
         float c = _s * (1 - Mathf.Abs(2 * _l - 1));
-        // With h = 360, hh equals 6, which matches no branch, leaving r, g and b at 0; the colour
-        // then collapses to the grey level m.
+        // With h = 360, hh equals 6 and takes the last branch, the same red as h = 0.
         float hh = _h / 60.0F;
         float x = c * (1 - Mathf.Abs(hh % 2 - 1));
         float r = 0;
@@ -174,7 +171,7 @@ public class ColorHsl
             r = x;
             b = c;
         }
-        else if (hh < 6)
+        else
         {
             r = c;
             b = x;

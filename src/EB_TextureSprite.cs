@@ -185,6 +185,9 @@ public class EB_TextureSprite : MonoBehaviour
 			{
 				_visible = value;
 				_update = true;
+				// An inactive object gets no Update, so showing it again activates it here.
+				if (_visible)
+					gameObject.SetActive(true);
 			}
 		}
 	}

@@ -23,6 +23,7 @@ public class LerpObject : MonoBehaviour {
 		_rotate = false;
 		_disable = disable;
 		_scale = false;
+		_fov = false;
 		_speed = 1f;
 		_curve = AnimationCurve.Linear(0, 0, 1, 1);
 	}
@@ -39,6 +40,7 @@ public class LerpObject : MonoBehaviour {
 		_moving = true;
 		_rotate = true;
 		_scale = false;
+		_fov = false;
 		_speed = 1f;
 		_disable = disable;
 		_curve = c;
@@ -52,6 +54,7 @@ public class LerpObject : MonoBehaviour {
 		_moving = true;
 		_scale = true;
 		_rotate = false;
+		_fov = false;
 		_speed = 1f;
 		_disable = disable;
 		_curve = AnimationCurve.Linear(0, 0, 1, 1);
@@ -66,6 +69,7 @@ public class LerpObject : MonoBehaviour {
 		_rotate = true;
 		_scale = false;
 		_fov = true;
+		_disable = false;
 		_fromFOV = Camera.main.fieldOfView;
 		_toFOV = fov;
 		_speed = 1f;
@@ -80,6 +84,7 @@ public class LerpObject : MonoBehaviour {
 		_fromFOV = Camera.main.fieldOfView;
 		_toFOV = fov;
 		_fov    = true;
+		_disable = false;
 		_moving = true;
 		_rotate = false;
 		_speed  = 2f;

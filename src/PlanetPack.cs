@@ -55,6 +55,8 @@ public class PlanetPack : MonoBehaviour {
 	{
 		if(!musicplaying || disablingMusic != null && !packName.Contains("mysterious"))
 		{
+			if(disablingMusic != null)
+				StopCoroutine(disablingMusic);
 			musicplaying = true;
 
 			cfg = SoundEventManager.I.findcfg(music);
@@ -113,6 +115,8 @@ public class PlanetPack : MonoBehaviour {
 		if(cfg == null)
 		{
 			disablingMusic = null;
+			if(disable)
+				gameObject.SetActive(false);
 			disable = false;
 			yield break;
 		}

@@ -36,6 +36,7 @@ public	bool update;
 		{
 			mesh = new Mesh();
 			MeshFilter filter = gameObject.GetComponent<MeshFilter>();
+			filter.mesh = mesh;
 		}
 		// Ten triangles: the four border strips between the outer square (0-3) and the inner quad
 		// (4-7), then the inner quad itself.

@@ -215,6 +215,8 @@ public class Scene
 		anim.UFO.gameObject.SetActive(false);
 		challenge.sp.gameObject.SetActive(false);
 		challenge.sp_ui.gameObject.SetActive(false);
+		challenge.sp.gameObject.AddComponent<MeshFilter>();
+		challenge.sp_ui.gameObject.AddComponent<MeshFilter>();
 		anim.UFOLight.gameObject.SetActive(false);
 		root.SetActive(true);
 	}

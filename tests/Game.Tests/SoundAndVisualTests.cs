@@ -11,6 +11,12 @@ public class SoundAndVisualTests
 	{
 		using (var p = new Play())
 		{
+			// a pack shown only to silence music it never started is hidden again
+			var other = p.S.anim.planets3D[1];
+			Assert.False(other.gameObject.activeSelf);
+			other.DisableMusic();
+			Assert.False(other.gameObject.activeSelf);
+
 			var menu = SoundEventManager.I.findcfg(p.S.ui.MenuMusic);
 			p.Do("UIManager StartMusic");
 			Assert.True(menu.isPlaying && menu.source.loop);
@@ -25,6 +31,16 @@ public class SoundAndVisualTests
 			p.Do("wait 1");
 			Assert.Equal(planet.globalMulVolume * 0.5f, planet.source.volume);
 			p.Do("Game Pause True", "UIManager ReturnHome");
+			Assert.False(planet.isPlaying);
+			// music started again while its stop still waits keeps playing, and stops with its pack
+			p.StartLevel(8);
+			var pack = p.S.anim.planets3D[0];
+			pack.DisableMusic();
+			Engine.Run(0.5f);
+			p.S.anim.StartCoroutine(pack.EnableMusic());
+			p.Do("wait 2");
+			Assert.True(planet.isPlaying);
+			pack.gameObject.SetActive(false);
 			Assert.False(planet.isPlaying);
 
 			// a sound played over itself, then gone when its clip ends
@@ -175,6 +191,9 @@ public class SoundAndVisualTests
 			sprite.Visible = false;
 			Engine.Step(0.1f);
 			Assert.False(sprite.gameObject.activeSelf);
+			sprite.Visible = true;
+			Engine.Step(0.1f);
+			Assert.True(sprite.gameObject.activeSelf);
 		}
 	}
 
@@ -186,7 +205,8 @@ public class SoundAndVisualTests
 			(120, 1f, 0.5f, new Color(0, 1, 0)),
 			(240, 1f, 0.25f, new Color(0, 0, 0.5f)),
 			(60, 0.5f, 0.5f, new Color(0.75f, 0.75f, 0.25f)),
-			(0, 0f, 0.5f, new Color(0.5f, 0.5f, 0.5f)) })
+			(0, 0f, 0.5f, new Color(0.5f, 0.5f, 0.5f)),
+			(300, 1f, 0.5f, new Color(1, 0, 1)) })
 		{
 			var rgb = new ColorHsl(h, s, l).getRGBColor();
 			Assert.Equal(c.ToString(), rgb.ToString());
@@ -195,6 +215,7 @@ public class SoundAndVisualTests
 			Assert.Equal(l, hsl.l, 3);
 			if (s > 0) Assert.Equal(h, hsl.h);
 		}
+		Assert.Equal(new Color(1, 0, 0).ToString(), new ColorHsl(360, 1f, 0.5f).getRGBColor().ToString());
 	}
 
 	[Fact]
@@ -217,6 +238,7 @@ public class SoundAndVisualTests
 			sp.target = new Vector3(0, 0, 0);
 			Engine.Run(3);
 			Assert.True(sp.transform.position.magnitude < 1f);
+			Assert.Equal(8, sp.GetComponent<MeshFilter>().mesh.vertices.Length);
 			var block = p.S.game.mode.cells[0];
 			p.Do("Game SwitchMesh");
 			Assert.Equal(block.GetComponent<SwitchSquareMesh>().mesh_2, block.GetComponent<MeshFilter>().mesh);
