@@ -439,12 +439,13 @@ public class AnimationManager : MonoBehaviour
         while (t < PlanetTransition_Duration)
         {
             t += Time.deltaTime;
-            Sky.material.SetFloat("_percent", Mathf.Lerp(from.percent, to.percent, t / PlanetTransition_Duration));
-            Sky.material.SetColor("_Color", Color.Lerp(from.tint, to.tint, t / PlanetTransition_Duration));
-            SkyLight.color = Color.Lerp(fromL, toL, t / PlanetTransition_Duration);
+            float k = t / PlanetTransition_Duration;
+            Sky.material.SetFloat("_percent", Mathf.Lerp(from.percent, to.percent, k));
+            Sky.material.SetColor("_Color", Color.Lerp(from.tint, to.tint, k));
+            SkyLight.color = Color.Lerp(fromL, toL, k);
             foreach (LerpObject p2d in planets2D)
             {
-                p2d.GetComponent<MeshRenderer>().material.SetColor("_Planet_color", Color.Lerp(pool2D[previous_2dpool]._color, pool2D[current_2dpool]._color, t / PlanetTransition_Duration));
+                p2d.GetComponent<MeshRenderer>().material.SetColor("_Planet_color", Color.Lerp(pool2D[previous_2dpool]._color, pool2D[current_2dpool]._color, k));
             }
             ApplyCloudSpeed(t, right);
 

@@ -118,7 +118,8 @@ public class Level
 		int hash = 0;
 		for(int i = 0; i < ToGenerate.Count; ++i)
 		{
-			hash += (ToGenerate[i].x + ToGenerate[i].y*7 + 100)*(ToGenerate[i].x + ToGenerate[i].y*7)*ToGenerate[i].color;
+			int pos = ToGenerate[i].x + ToGenerate[i].y*7;
+			hash += (pos + 100)*pos*ToGenerate[i].color;
 		}
 		return hash;
 	}
