@@ -41,7 +41,7 @@ public abstract class AbstractMode : MonoBehaviour {
 			minx = Mathf.Min(minx,c.x);
 			maxx = Mathf.Max(maxx,c.x);
 		});
-		float px = ((float)(maxx+minx))/2f;
+		float px = (maxx+minx)/2f;
 		var root = GameObject.Find("SquareRoot").transform;
 		root.localPosition = new Vector3(
 			23.9f* (px - 3),

@@ -146,8 +146,8 @@ public class AchievementScroll: MonoBehaviour
                     }
                     if (r.incremental && r2.incremental)
                     {
-                        float valA = (float)r.getval() / (float)r.maximum;
-                        float valB = (float)r2.getval() / (float)r2.maximum;
+                        float valA = (float)r.getval() / r.maximum;
+                        float valB = (float)r2.getval() / r2.maximum;
                         // Negated so the higher fraction comes first: 3/4 goes before 1/2.
                         return -valA.CompareTo(valB);
                     }

@@ -213,7 +213,7 @@ public class AchievementScript : MonoBehaviour
                     fillProgress.transform.parent.gameObject.SetActive(true);
                     // Here oneShot is false, so incremental is true. The percent is floored: 1 of
                     // 4 shows 25%, 2 of 3 shows 66%.
-                    fillProgress.fillAmount = (_achiev.incremental) ? (float)_achiev.getval() / (float)_achiev.maximum : 0;
+                    fillProgress.fillAmount = (_achiev.incremental) ? (float)_achiev.getval() / _achiev.maximum : 0;
                     percentage.text = (Mathf.FloorToInt((fillProgress.fillAmount) * 100)) + "%";
                 }
             }

@@ -333,10 +333,10 @@ public class Challenge : AbstractMode
         });
 
         // Shift camera so the board center matches the screen center
-        float middle = (float)(maxx + minx) / 2.0f;
+        float middle = (maxx + minx) / 2.0f;
         // The min/max result above is overwritten, so centring uses the board width only; for
         // example w=8 gives middle 4 and a root x of 23.9 * 0.5 = 11.95.
-        middle = (float)_l.w / 2.0f;
+        middle = _l.w / 2.0f;
 
         Transform root = GameObject.Find("SquareRoot").transform;
         // 23.9 is the world step of one column and 3.5 is the centre of an 8-column board, so an
@@ -407,8 +407,8 @@ public class Challenge : AbstractMode
         });
 
         // Shift camera so the board center matches the screen center
-        float middle = (float)(maxx + minx) / 2.0f;
-        middle = (float)_l.w / 2.0f;
+        float middle = (maxx + minx) / 2.0f;
+        middle = _l.w / 2.0f;
 
         Transform root = GameObject.Find("SquareRoot").transform;
         // Packs whose index mod 3 is 1 raise the root to 1.3; the others use 1.15, as in
@@ -912,16 +912,16 @@ public class Challenge : AbstractMode
 
                 if (cell_c < 3 && c.Count > 0)
                 {
-                    float middle = (float)_l.w / 2.0f;
+                    float middle = _l.w / 2.0f;
                     Transform sq = GameObject.Find("SquareRoot").transform;
                     float tx_ = -11;
                     // The marker is placed over the first colour found with fewer than 3 height
                     // units; -11 and the -5 offset for even widths match the sprite's screen
                     // spacing.
-                    float ty_ = (float)(c[0].x - (middle - (float)_l.w % 2 / 2.0f));
+                    float ty_ = c[0].x - (middle - _l.w % 2 / 2.0f);
                     float _x  = tx_ * ty_ + (_l.w % 2 == 0 ? -5 : 0);
 
-                    sp.target = new Vector3(_x, 70 + (float)(c[0].y + (c[0].h - 1)) * 11, 230f);
+                    sp.target = new Vector3(_x, 70 + (c[0].y + (c[0].h - 1)) * 11, 230f);
                     break;
                 }
             }

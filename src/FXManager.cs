@@ -40,7 +40,7 @@ public class FXManager : MonoBehaviour
 
     static public void Disappearance(Transform wp)
     {
-        GameObject go = (GameObject) Instantiate(I.sfx_disappearance);
+        GameObject go = Instantiate(I.sfx_disappearance);
         go.transform.SetParent(fx);
         go.transform.localScale = Vector3.one;
         Vector3 v3 = wp.position;
@@ -55,7 +55,7 @@ public class FXManager : MonoBehaviour
 
     static public void Reappear()
     {
-        GameObject go = (GameObject) Instantiate(I.sfx_reappear);
+        GameObject go = Instantiate(I.sfx_reappear);
         go.transform.SetParent(fx); 
         go.transform.localScale = Vector3.one;
         go.layer = LayerMask.NameToLayer("Particles");
@@ -63,7 +63,7 @@ public class FXManager : MonoBehaviour
 
     static public void FallOnGround(Transform wp)
     {
-        GameObject go = (GameObject) Instantiate(I.sfx_falling_ground);
+        GameObject go = Instantiate(I.sfx_falling_ground);
         go.transform.SetParent(fx); 
         go.transform.localScale = Vector3.one;
         Vector3 v3 = wp.position;
@@ -73,7 +73,7 @@ public class FXManager : MonoBehaviour
     }
     static public void FallOnGroundUFO(Transform wp)
     {
-        GameObject go = (GameObject) Instantiate(I.sfx_falling_Ufo);
+        GameObject go = Instantiate(I.sfx_falling_Ufo);
         go.transform.SetParent(fx); 
         go.transform.localScale = Vector3.one;
         Vector3 v3 = wp.position;
@@ -88,7 +88,7 @@ public class FXManager : MonoBehaviour
     /// </summary>
     static public void Swap(int x, int y, Vector3 wp)
     {
-        GameObject go = (GameObject) Instantiate(I.sfx_swap);
+        GameObject go = Instantiate(I.sfx_swap);
         go.transform.SetParent(fx); 
         go.transform.localScale = Vector3.one;
         Vector3 v3 = wp;

@@ -45,7 +45,7 @@ public class LevelProgression : MonoBehaviour {
 			progress += (Globals.I.isHalloween ? TextManager.translate["res_forest"] : TextManager.translate["res_halloween"])  + " ";
 			break;
 		}		
-		progress += (pack+1) + "-" + (level+1) + "\n(" + Mathf.CeilToInt(100f*((float)finished/20f)) + "%)";
+		progress += (pack+1) + "-" + (level+1) + "\n(" + Mathf.CeilToInt(100f*(finished/20f)) + "%)";
 
 		GetComponent<UnityEngine.UI.Text> ().text = progress;
 	}
