@@ -186,7 +186,6 @@ public abstract class AbstractMode : MonoBehaviour {
 	/// </summary>
 	protected IEnumerator eApplyGravity()
 	{
-		bool applyed = false;
 		bool gr;
 		do {
 			gr = false;
@@ -202,7 +201,6 @@ public abstract class AbstractMode : MonoBehaviour {
 					}
 				}
 			}
-			applyed = applyed || gr;
 			yield return new WaitForSeconds(0.1f);
 		}while(gr);
 		//finish

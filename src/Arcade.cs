@@ -222,8 +222,7 @@ public class Arcade : AbstractMode
 
     protected override IEnumerator applyMove(Cell c, int dx, int dy)
     {
-        IEnumerator r = base.applyMove(c, dx, dy);
-        yield return StartCoroutine(r);
+        yield return StartCoroutine(base.applyMove(c, dx, dy));
         int maxy = CheckHighestY();
         // Above row 4 the stack is in alert. If alert is already on and the stack has dropped
         // since prevY, alert time is pushed back by one interval.
@@ -494,7 +493,6 @@ public class Arcade : AbstractMode
             }
         }
 
-        int combo = 0;
         while(tmp.Count > 0)
         {
             cells.Remove(tmp[0]);

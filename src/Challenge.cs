@@ -421,15 +421,12 @@ public class Challenge : AbstractMode
     /// </summary>
     public void NewFOV()
     {
-        int sx = _l.w;
-        int sy = _l.h;
-
         // The camera distance follows the larger side; for example a 6x8 board gives 8 * 7 + 2 =
         // 58.
         if (_l.w > _l.h)
-            Camera.main.GetComponent<LerpObject>().Move(sx * 7 + 2.0f);
+            Camera.main.GetComponent<LerpObject>().Move(_l.w * 7 + 2.0f);
         else
-            Camera.main.GetComponent<LerpObject>().Move(sy * 7 + 2.0f);
+            Camera.main.GetComponent<LerpObject>().Move(_l.h * 7 + 2.0f);
     }
 
     // -----------------------------------------------------------------------
@@ -475,20 +472,15 @@ public class Challenge : AbstractMode
                 });
             }
 
-            int xx = 0;
-            int yy = 0;
-
             // Convert from/to coordinates to a direction vector
-            xx = _l.solution[i].to.x - _l.solution[i].from.x;
-            yy = _l.solution[i].to.y - _l.solution[i].from.y;
+            int xx = _l.solution[i].to.x - _l.solution[i].from.x;
+            int yy = _l.solution[i].to.y - _l.solution[i].from.y;
 
             // If moving horizontally, cancel vertical component
             if (xx != 0)
                 yy = 0;
 
-            IEnumerator r = hintMove(c, xx, yy);
-
-            yield return StartCoroutine(r);
+            yield return StartCoroutine(hintMove(c, xx, yy));
         }
 
         moving_auto = false;
@@ -536,13 +528,9 @@ public class Challenge : AbstractMode
                 continue_ = CheckCombos();
                 wait = continue_;
 
-                // add is reset on every pass, so combo goes up by 1 each time, as in applyMove;
-                // the add++ calls below have no effect.
-                int add = 0;
-
                 if (wait)
                 {
-                    combo += add + 1;
+                    combo++;
 
                     switch (combo)
                     {
@@ -554,17 +542,14 @@ public class Challenge : AbstractMode
                             {
                                 case 0:
                                     SoundEventManager.I.PlayMulti(AudioCollection.I.sfx_ingame_combo1);
-                                    add++;
                                     break;
 
                                 case 1:
                                     SoundEventManager.I.PlayMulti(AudioCollection.I.sfx_ingame_combo2);
-                                    add++;
                                     break;
 
                                 default:
                                     SoundEventManager.I.PlayMulti(AudioCollection.I.sfx_ingame_combo3);
-                                    add++;
                                     break;
                             }
                             break;
@@ -655,11 +640,8 @@ public class Challenge : AbstractMode
             // Show the hand cursor hint for this step
             UIManager.Tuto.AutoStep(_v1, _v2);
 
-            int xx = 0;
-            int yy = 0;
-
-            xx = m.to.x - m.from.x;
-            yy = m.to.y - m.from.y;
+            int xx = m.to.x - m.from.x;
+            int yy = m.to.y - m.from.y;
 
             if (xx != 0)
                 yy = 0;
@@ -667,9 +649,7 @@ public class Challenge : AbstractMode
             if (c1 == null)
                 yield break;
 
-            IEnumerator r = hintMove(c1, xx, yy, true);
-
-            yield return StartCoroutine(r);
+            yield return StartCoroutine(hintMove(c1, xx, yy, true));
         }
 
         // Show the final player hint (what the player should try)
@@ -1165,10 +1145,6 @@ public class Challenge : AbstractMode
     bool TestList(List<Cell> c)
     {
         bool[,] remove;
-        bool found = false;
-
-        int count = 0;
-        int count_ = 0;
 
         // One extra column and row keep the i + 1 and j + 1 writes in bounds at the right and top
         // edges; i - 1 and j - 1 only get written when a neighbour exists there, so they are never
@@ -1196,8 +1172,6 @@ public class Challenge : AbstractMode
                         remove[i - 1, j] = true;
                         remove[i,   j] = true;
                         remove[i + 1, j] = true;
-                        found = true;
-                        count++;
                     }
 
                     // Vertical 3-in-a-row
@@ -1209,8 +1183,6 @@ public class Challenge : AbstractMode
                         remove[i,   j - 1] = true;
                         remove[i, j] = true;
                         remove[i,   j + 1] = true;
-                        found = true;
-                        count_++;
                     }
                 }
             }
@@ -1266,10 +1238,6 @@ public class Challenge : AbstractMode
     void TestList(List<VirtualCell> c)
     {
         bool[,] remove;
-        bool found = false;
-
-        int count = 0;
-        int count_ = 0;
 
         remove = new bool[sx + 1, sy + 1];
 
@@ -1291,8 +1259,6 @@ public class Challenge : AbstractMode
                     remove[i - 1, j] = true;
                     remove[i,   j] = true;
                     remove[i + 1, j] = true;
-                    found = true;
-                    count++;
                 }
 
                 lcc = c.Find((VirtualCell __c) => { return (__c.x == i && __c.y == j - 1); });
@@ -1303,8 +1269,6 @@ public class Challenge : AbstractMode
                     remove[i,   j - 1] = true;
                     remove[i, j] = true;
                     remove[i,   j + 1] = true;
-                    found = true;
-                    count_++;
                 }
             }
         }
@@ -1330,7 +1294,6 @@ public class Challenge : AbstractMode
     void ApplyGravityCopyCell(List<VirtualCell> _cells)
     {
         bool found;
-        bool going_moving = false;
 
         do
         {
@@ -1361,8 +1324,6 @@ public class Challenge : AbstractMode
                     }
                 }
             }
-
-            going_moving = (going_moving || found);
 
         } while (found);
     }
@@ -1418,10 +1379,7 @@ public class Challenge : AbstractMode
     /// <returns>True if the move is allowed.</returns>
     public override bool CanMove(Cell c)
     {
-        bool res = base.CanMove(c);
-        res = res && !deforme_playing;
-
-        return res;
+        return base.CanMove(c) && !deforme_playing;
     }
 
     // -----------------------------------------------------------------------
