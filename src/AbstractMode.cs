@@ -242,7 +242,7 @@ public abstract class AbstractMode : MonoBehaviour {
 					flagged[x,y] = true;
 					flagged[x+1,y] = true;
 					ret = true;
-					ver++;
+					hor++;
 				}
 				if(this[x,y-1] && this[x,y+1] && this[x,y-1].colorId == ci
 				   && this[x,y+1].colorId == ci)
@@ -251,7 +251,7 @@ public abstract class AbstractMode : MonoBehaviour {
 					flagged[x,y] = true;
 					flagged[x,y+1] = true;
 					ret = true;
-					hor ++;
+					ver ++;
 				}
 			}
 		}
@@ -297,8 +297,8 @@ public abstract class AbstractMode : MonoBehaviour {
 		if(moving_auto)return;
 		for(int x = 0; x < sx+1; x++)
 		{
-			var colline = cells.FindAll(c => c.x == x);
-			if(colline.Count >= 5)
+			var column = cells.FindAll(c => c.x == x);
+			if(column.Count >= 5)
 			{
 				for(int y = 0; y < 3; y ++)
 				{
@@ -321,8 +321,8 @@ public abstract class AbstractMode : MonoBehaviour {
 		}
 		for(int y = 0; y < sy+1; y++)
 		{
-			var livline = cells.FindAll(c => c.y == y);
-			if(livline.Count >= 5)
+			var row = cells.FindAll(c => c.y == y);
+			if(row.Count >= 5)
 			{
 				for(int x = 0; x < 3; x ++)
 				{

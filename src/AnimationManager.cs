@@ -474,19 +474,19 @@ public class AnimationManager : MonoBehaviour
     void ApplyCloudSpeed(float t, bool right)
     {
         //SpeedU
-        float tmpU = Clouds.material.GetFloat("_SpeedU");
+        float oldSpeedU = Clouds.material.GetFloat("_SpeedU");
         Clouds.material.SetFloat("_SpeedU", right ? CloudSpeedU.Evaluate(t) : -CloudSpeedU.Evaluate(t));
-        float cacheU = Clouds.material.GetFloat("_SpeedU");
+        float newSpeedU = Clouds.material.GetFloat("_SpeedU");
         float tfU = Clouds.material.GetFloat("_TimeFactorU");
-        float tmpTimeFactorU = (Time.timeSinceLevelLoad + tfU) * tmpU / cacheU - Time.timeSinceLevelLoad;
+        float tmpTimeFactorU = (Time.timeSinceLevelLoad + tfU) * oldSpeedU / newSpeedU - Time.timeSinceLevelLoad;
         Clouds.material.SetFloat("_TimeFactorU", tmpTimeFactorU);
 
         //SpeedV
-        float tmpV = Clouds.material.GetFloat("_SpeedV");
+        float oldSpeedV = Clouds.material.GetFloat("_SpeedV");
         Clouds.material.SetFloat("_SpeedV", right ? CloudSpeedV.Evaluate(t) : -CloudSpeedV.Evaluate(t));
-        float cacheV = Clouds.material.GetFloat("_SpeedV");
+        float newSpeedV = Clouds.material.GetFloat("_SpeedV");
         float tfV = Clouds.material.GetFloat("_TimeFactorV");
-        float tmpTimeFactorV = (Time.timeSinceLevelLoad + tfV) * tmpV / cacheV - Time.timeSinceLevelLoad;
+        float tmpTimeFactorV = (Time.timeSinceLevelLoad + tfV) * oldSpeedV / newSpeedV - Time.timeSinceLevelLoad;
         Clouds.material.SetFloat("_TimeFactorV", tmpTimeFactorV);
     }
 

@@ -434,31 +434,31 @@ public class Arcade : AbstractMode
 
     protected override bool CheckCombos()
     {
-        int st = cells.Count;
+        int countBefore = cells.Count;
         bool r = base.CheckCombos();
-        // The cell count is taken before and after the base check, so win is the number of blocks
-        // removed in this pass, and zero when nothing matched.
-        int win = st - cells.Count;
-        deleted_blocs += win;
+        // The cell count is taken before and after the base check, so removed is the number of
+        // blocks cleared in this pass, and zero when nothing matched.
+        int removed = countBefore - cells.Count;
+        deleted_blocs += removed;
         if (cells.Count == 0)
             Globals.I.eliminator.val++;
         if (alert && have_suppressline)
             Globals.I.alert.val++;
         // 25 points per block plus a bonus: 4 blocks give 100 + 100, 5 give 125 + 175, and 6 or
         // more give 150 + 250 or more.
-        score += win * 25;
+        score += removed * 25;
 
-        if(win >= 6)
+        if(removed >= 6)
         {
             score += 250;
             UIManager.I.ShowCombo("res_excellent");
         }
-        else if(win == 5)
+        else if(removed == 5)
         {
             score += 175;
             UIManager.I.ShowCombo("res_great");
         }
-        else if(win == 4)
+        else if(removed == 4)
         {
             score += 100;
             UIManager.I.ShowCombo("res_good");

@@ -157,9 +157,9 @@ public class Cell : MonoBehaviour
 		toMove.Add(c);
 		for (int iy = c.y; iy < c.y + c.h; iy++)
 		{
-			Cell clist = c.l[c.x + dx, iy + dy];
-			if (clist != null && !toMoveInverse.Contains(clist) && !toMove.Contains(clist))
-				Collect(clist, invdx, invdy, dx, dy, toMoveInverse, toMove);
+			Cell hit = c.l[c.x + dx, iy + dy];
+			if (hit != null && !toMoveInverse.Contains(hit) && !toMove.Contains(hit))
+				Collect(hit, invdx, invdy, dx, dy, toMoveInverse, toMove);
 		}
 	}
 

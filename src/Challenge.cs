@@ -894,12 +894,12 @@ public class Challenge : AbstractMode
                 {
                     float middle = _l.w / 2.0f;
                     Transform sq = GameObject.Find("SquareRoot").transform;
-                    float tx_ = -11;
+                    float columnStep = -11;
                     // The marker is placed over the first colour found with fewer than 3 height
                     // units; -11 and the -5 offset for even widths match the sprite's screen
                     // spacing.
-                    float ty_ = c[0].x - (middle - _l.w % 2 / 2.0f);
-                    float _x  = tx_ * ty_ + (_l.w % 2 == 0 ? -5 : 0);
+                    float columnOffset = c[0].x - (middle - _l.w % 2 / 2.0f);
+                    float _x  = columnStep * columnOffset + (_l.w % 2 == 0 ? -5 : 0);
 
                     sp.target = new Vector3(_x, 70 + (c[0].y + (c[0].h - 1)) * 11, 230f);
                     break;
@@ -1083,24 +1083,24 @@ public class Challenge : AbstractMode
         // Simulate each solution move and compute coins
         for (int i = 0; i < _l.solution.Count; i++)
         {
-            Cell.Coord coord = _l.solution[i].from;
-            Cell.Coord acoor = _l.solution[i].to;
+            Cell.Coord source = _l.solution[i].from;
+            Cell.Coord target = _l.solution[i].to;
 
             // The source and target cells are swapped in the simulation; if the target square is
             // empty only the source moves, which is a plain slide.
-            VirtualCell cc = newCells.Find((VirtualCell __c) => { return __c.x == coord.x && __c.y == coord.y; });
-            VirtualCell s  = newCells.Find((VirtualCell __c) => { return __c.x == acoor.x  && __c.y == acoor.y; });
+            VirtualCell sourceCell = newCells.Find((VirtualCell __c) => { return __c.x == source.x && __c.y == source.y; });
+            VirtualCell targetCell = newCells.Find((VirtualCell __c) => { return __c.x == target.x && __c.y == target.y; });
 
-            if (cc != null)
+            if (sourceCell != null)
             {
-                cc.x = acoor.x;
-                cc.y = acoor.y;
+                sourceCell.x = target.x;
+                sourceCell.y = target.y;
             }
 
-            if (s != null)
+            if (targetCell != null)
             {
-                s.x = coord.x;
-                s.y = coord.y;
+                targetCell.x = source.x;
+                targetCell.y = source.y;
             }
 
             // Apply combos

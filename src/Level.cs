@@ -249,7 +249,7 @@ public class Level
 		VirtualCell[,] temp =copy. GenerateTab ();
 		// Marks cells that form three of the same colour in a row or column; longer runs are
 		// covered because each inner cell marks its own neighbours.
-		bool[,] bless = new bool[8,8];
+		bool[,] matched = new bool[8,8];
 		// Need to check 3 in a row
 		for(int i = 0; i < 7; ++i)
 		{
@@ -267,9 +267,9 @@ public class Level
 					&& temp[i+1,j].color == color)
 				{
 
-						bless[i-1,j] = true;
-						bless[i,j] = true;
-						bless[i+1,j] = true;
+						matched[i-1,j] = true;
+						matched[i,j] = true;
+						matched[i+1,j] = true;
 				}
 
 				if(j > 0 && j < 6
@@ -279,15 +279,15 @@ public class Level
 					&& temp[i,j+1].color == color)
 				{
 
-						bless[i,j-1] = true;
-						bless[i,j] = true;
-						bless[i,j+1] = true;
+						matched[i,j-1] = true;
+						matched[i,j] = true;
+						matched[i,j+1] = true;
 
 				}
 				
 			}
 		}		
-		return bless;
+		return matched;
 	}
 
 	public bool ApplyGravity()

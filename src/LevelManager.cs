@@ -642,13 +642,13 @@ public class LevelManager : MonoBehaviour
                     if (over.Count > 0 && over[over.Count - 1].y < 6)
                     {
                         tries.Add(newLevel);
-                        int moveMold = UnityEngine.Random.Range(0, over.Count);
+                        int landing = UnityEngine.Random.Range(0, over.Count);
 
-                        for (int i = moveMold + 1; i < over.Count; i++)
+                        for (int i = landing + 1; i < over.Count; i++)
                         {
                             over[i].y += test.h;
                         }
-                        Cell.Coord coordBefore = new Cell.Coord(test.x - 1, over[moveMold].y + over[moveMold].h);
+                        Cell.Coord coordBefore = new Cell.Coord(test.x - 1, over[landing].y + over[landing].h);
                         VirtualCell cTry = tries[tries.Count - 1][test.x, test.y];
                         cTry.x = coordBefore.x;
                         cTry.y = coordBefore.y;
@@ -667,13 +667,13 @@ public class LevelManager : MonoBehaviour
                     if (over.Count > 0 && over[over.Count - 1].y < 6)
                     {
                         tries.Add(newLevel);
-                        int moveMold = UnityEngine.Random.Range(0, over.Count);
+                        int landing = UnityEngine.Random.Range(0, over.Count);
 
-                        for (int i = moveMold + 1; i < over.Count; i++)
+                        for (int i = landing + 1; i < over.Count; i++)
                         {
                             over[i].y += test.h;
                         }
-                        Cell.Coord coordBefore = new Cell.Coord(test.x + 1, over[moveMold].y + over[moveMold].h);
+                        Cell.Coord coordBefore = new Cell.Coord(test.x + 1, over[landing].y + over[landing].h);
                         VirtualCell cTry = tries[tries.Count - 1][test.x, test.y];
                         cTry.x = coordBefore.x;
                         cTry.y = coordBefore.y;
@@ -880,10 +880,10 @@ public class LevelManager : MonoBehaviour
         toMove.Add(c);
         foreach (Cell.Coord cd in c.cases())
         {
-            VirtualCell clist = l[cd.x + dx, cd.y + dy];
-            if (clist != null && !toMoveInverse.Contains(clist) && !toMove.Contains(clist))
+            VirtualCell hit = l[cd.x + dx, cd.y + dy];
+            if (hit != null && !toMoveInverse.Contains(hit) && !toMove.Contains(hit))
             {
-                move(clist, l, invdx, invdy, dx, dy, toMoveInverse, toMove);
+                move(hit, l, invdx, invdy, dx, dy, toMoveInverse, toMove);
             }
         }
     }
@@ -915,12 +915,12 @@ public class LevelManager : MonoBehaviour
     /// </summary>
     private bool ApplyGravity(Level l)
     {
-        bool press = false;
+        bool moved = false;
         bool appliedatleastonce = false;
 
         do
         {
-            press = false;
+            moved = false;
             for (int i = 0; i < 7; i++)
             {
                 // j stops at 1 because a cell on row 0 has nothing below it.
@@ -929,12 +929,12 @@ public class LevelManager : MonoBehaviour
                     if ((l[i, j] != null) && (l[i, j - 1] == null))
                     {
                         l[i, j].y--;
-                        press = true;
+                        moved = true;
                     }
                 }
             }
-            appliedatleastonce = appliedatleastonce || press;
-        } while (press);
+            appliedatleastonce = appliedatleastonce || moved;
+        } while (moved);
         return appliedatleastonce;
     }
 

@@ -34,7 +34,7 @@ public class Move
     /// The Level argument is never read, and note the parameter order is target before source,
     /// unlike the other constructors.
     /// </summary>
-    public Move(Level foo, Cell.Coord _t, Cell.Coord _f, int i)
+    public Move(Level level, Cell.Coord _t, Cell.Coord _f, int i)
     {
         to = _t;
         from = _f;
