@@ -151,10 +151,9 @@ public class Globals : MonoBehaviour {
 			SoundEventManager.I.PlayLoop (AudioCollection.I.sfx_coins);
 		float _d = 0f;
 		int previous = toupdate - s;
-		int to = toupdate;
 		while (_d < 1f) {
 			_d += Time.deltaTime;
-			t.text = Mathf.CeilToInt(Mathf.Lerp (previous, to, _d)).ToString();
+			t.text = Mathf.CeilToInt(Mathf.Lerp (previous, toupdate, _d)).ToString();
 			yield return new WaitForFixedUpdate ();
 		}
 		SoundEventManager.I.StopLoop (AudioCollection.I.sfx_coins);

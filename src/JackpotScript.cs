@@ -95,11 +95,10 @@ public class JackpotScript : MonoBehaviour {
 		SoundEventManager.I.PlayLoop (AudioCollection.I.sfx_coins);
 		float _d = 0f;
 		int previous = toupdate - s;
-		int to = toupdate;
 		
 		while (_d < 1f) {
 			_d += Time.deltaTime;
-			t.text = "<color=#FEB7B6>" + Mathf.CeilToInt(Mathf.Lerp (previous, to, _d)).ToString() + "</color>/" + _max;
+			t.text = "<color=#FEB7B6>" + Mathf.CeilToInt(Mathf.Lerp (previous, toupdate, _d)).ToString() + "</color>/" + _max;
 			yield return new WaitForFixedUpdate ();
 		}
 		SoundEventManager.I.StopLoop (AudioCollection.I.sfx_coins);

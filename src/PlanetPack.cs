@@ -165,15 +165,15 @@ public class PlanetPack : MonoBehaviour {
 			UIManager.I.LockedPack.SetActive(false);
 			UIManager.I.UnlockedPack.SetActive(true);
 		}
-		int last_lastu = Globals.I.lastUnlocked.val / 20;
+		int lastUnlockedPack = Globals.I.lastUnlocked.val / 20;
 		// Packs other than the one holding the last unlocked level are fully locked (later packs)
 		// or fully playable (earlier packs).
-		if(last_lastu != UIManager.I.current_pack)
+		if(lastUnlockedPack != UIManager.I.current_pack)
 		{
 			int j = 0;
 			foreach(var lb in UIManager.I.levelButtons)
 			{
-				lb.state = last_lastu < UIManager.I.current_pack ? LevelButton.ButtonState.LOCKED :
+				lb.state = lastUnlockedPack < UIManager.I.current_pack ? LevelButton.ButtonState.LOCKED :
 					 LevelButton.ButtonState.AVAILABLE;
 				int v = j + UIManager.I.current_pack * 20;
 				lb._Check.enabled = Globals.I.finished_level[v];
@@ -182,14 +182,14 @@ public class PlanetPack : MonoBehaviour {
 		} else {
 			// In the current pack, slots before the last unlocked level are playable, that slot is
 			// selected, later slots are locked.
-			int l = Globals.I.lastUnlocked.val % 20;
+			int lastUnlockedSlot = Globals.I.lastUnlocked.val % 20;
 			for(int j = 0; j < 20; j++)
 			{
 				int v = j + UIManager.I.current_pack * 20;
 				var lb = UIManager.I.levelButtons[j];
-				if(j == l)
+				if(j == lastUnlockedSlot)
 					lb.state = LevelButton.ButtonState.SELECTED;
-				else if(j < l)
+				else if(j < lastUnlockedSlot)
 					lb.state = LevelButton.ButtonState.AVAILABLE;
 				else lb.state = LevelButton.ButtonState.LOCKED;
 				lb._Check.enabled = Globals.I.finished_level[v];

@@ -340,13 +340,13 @@ public class UnityAdsManager : MonoBehaviour
     /// </summary>
     IEnumerator waitfortext()
     {
-        int p = 0;
+        int amount;
         if (pieces_count == 3)
-            p = 100;
+            amount = 100;
         else if (pieces_count == 2)
-            p = 70;
+            amount = 70;
         else
-            p = 30;
+            amount = 30;
         // Waits a moment before writing the text, so it runs after the caller's remaining
         // synchronous code has finished.
         yield return new WaitForSeconds(0.01f);
@@ -368,11 +368,11 @@ public class UnityAdsManager : MonoBehaviour
                 break;
             case AskFor.COINS:
                 I.Title.text = TextManager.translate["res_getmorecoins"];
-                I.label.text = TextManager.translate["res_watch_video"].Replace("%1s", p.ToString()).ToUpper();
+                I.label.text = TextManager.translate["res_watch_video"].Replace("%1s", amount.ToString()).ToUpper();
                 break;
             case AskFor.MORECOINS:
                 I.Title.text = TextManager.translate["res_getmorecoins"];
-                I.label.text = TextManager.translate["res_watch_video"].Replace("%1s", p.ToString()).ToUpper();
+                I.label.text = TextManager.translate["res_watch_video"].Replace("%1s", amount.ToString()).ToUpper();
                 break;
             case AskFor.SEESOLUTION:
                 I.Title.text = TextManager.translate["res_oops"];
