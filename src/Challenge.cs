@@ -473,14 +473,14 @@ public class Challenge : AbstractMode
             }
 
             // Convert from/to coordinates to a direction vector
-            int xx = _l.solution[i].to.x - _l.solution[i].from.x;
-            int yy = _l.solution[i].to.y - _l.solution[i].from.y;
+            int dx = _l.solution[i].to.x - _l.solution[i].from.x;
+            int dy = _l.solution[i].to.y - _l.solution[i].from.y;
 
             // If moving horizontally, cancel vertical component
-            if (xx != 0)
-                yy = 0;
+            if (dx != 0)
+                dy = 0;
 
-            yield return StartCoroutine(hintMove(c, xx, yy));
+            yield return StartCoroutine(hintMove(c, dx, dy));
         }
 
         moving_auto = false;
@@ -640,16 +640,16 @@ public class Challenge : AbstractMode
             // Show the hand cursor hint for this step
             UIManager.Tuto.AutoStep(_v1, _v2);
 
-            int xx = m.to.x - m.from.x;
-            int yy = m.to.y - m.from.y;
+            int dx = m.to.x - m.from.x;
+            int dy = m.to.y - m.from.y;
 
-            if (xx != 0)
-                yy = 0;
+            if (dx != 0)
+                dy = 0;
 
             if (c1 == null)
                 yield break;
 
-            yield return StartCoroutine(hintMove(c1, xx, yy, true));
+            yield return StartCoroutine(hintMove(c1, dx, dy, true));
         }
 
         // Show the final player hint (what the player should try)
@@ -1252,9 +1252,9 @@ public class Challenge : AbstractMode
                 if (cc == null)
                     continue;
 
-                int _c = cc.color;
+                int color_ = cc.color;
 
-                if (lcc != null && rcc != null && (lcc.color == _c) && rcc.color == _c)
+                if (lcc != null && rcc != null && (lcc.color == color_) && rcc.color == color_)
                 {
                     remove[i - 1, j] = true;
                     remove[i,   j] = true;
@@ -1264,7 +1264,7 @@ public class Challenge : AbstractMode
                 lcc = c.Find((VirtualCell __c) => { return (__c.x == i && __c.y == j - 1); });
                 rcc = c.Find((VirtualCell __c) => { return (__c.x == i && __c.y == j + 1); });
 
-                if (lcc != null && rcc != null && (lcc.color == _c) && rcc.color == _c)
+                if (lcc != null && rcc != null && (lcc.color == color_) && rcc.color == color_)
                 {
                     remove[i,   j - 1] = true;
                     remove[i, j] = true;
